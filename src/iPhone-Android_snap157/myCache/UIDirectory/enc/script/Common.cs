@@ -339,7 +339,7 @@ public class Common
             return;
         }
 
-        PlaySoundEffect3D(go, soundKey, audioSourceIndex);
+        PlaySoundEffect3D(go, soundKey, st.IsLoop, 0f, 120f, st.Volume, st.Delay, audioSourceIndex);
     }
 
     public static void StopSoundEffect3D(GameObject go, int audioSourceIndex = -1)
