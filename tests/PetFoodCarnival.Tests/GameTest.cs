@@ -25,6 +25,29 @@ public abstract class GameTest : IDisposable
         Directory.Delete(mDataPath, true);
     }
 
+    /// <summary>The UI Root with its UI camera, as each scene holds it.</summary>
+    protected static GameObject CreateUIRoot()
+    {
+        GameObject root = new GameObject("UI Root");
+        root.AddComponent<UIRoot>();
+        GameObject camera = new GameObject("Camera");
+        camera.transform.parent = root.transform;
+        camera.AddComponent<Camera>();
+        camera.AddComponent<UICamera>();
+        return root;
+    }
+
+    /// <summary>The scene's 3D camera.</summary>
+    protected static Camera CreateMainCamera()
+    {
+        GameObject go = new GameObject("Main Camera");
+        go.tag = "MainCamera";
+        go.transform.position = new Vector3(0f, 0f, -10f);
+        Camera camera = go.AddComponent<Camera>();
+        camera.orthographicSize = 5f;
+        return camera;
+    }
+
     /// <summary>What the game and the stand-ins print while the action runs.</summary>
     protected static string Output(Action action)
     {
