@@ -228,15 +228,28 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Object> s_assets = new Dictionary<string, Object>();
 
-        /// <summary>Puts an asset (a prefab that the host built) where Load finds it; a GameObject leaves the scene.</summary>
+        /// <summary>Puts an asset (a prefab that the host built) where Load finds it; a GameObject leaves the scene, and what is
+        /// added under it later wakes only in its copies.</summary>
         public static void Add(string path, Object asset)
         {
             GameObject go = asset as GameObject;
-            if (go != null) Engine.Walk(go, g => g.m_isAsset = true);
+            if (go != null)
+            {
+                bool wasActive = go.activeInHierarchy;
+                go.m_isAsset = true;
+                if (wasActive) Engine.Deactivate(go);
+            }
             s_assets[path] = asset;
         }
 
-        internal static void Clear() { s_assets.Clear(); }
+        /// <summary>Where the host builds an asset on demand (e.g. blank particle prefabs by folder); null for none.</summary>
+        public static Func<string, Object> Provider;
+
+        internal static void Clear()
+        {
+            s_assets.Clear();
+            Provider = null;
+        }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
 
@@ -246,6 +259,7 @@ namespace UnityEngine
         public static Object Load(string path, Type type)
         {
             Object asset;
+            if (!s_assets.ContainsKey(path) && Provider != null && (asset = Provider(path)) != null) Add(path, asset);
             if (s_assets.TryGetValue(path, out asset)) return type.IsInstanceOfType(asset) ? asset : null;
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type.IsAbstract) return null;
             Object placeholder = (Object)Activator.CreateInstance(type, true);

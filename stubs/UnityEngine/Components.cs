@@ -172,6 +172,7 @@ namespace UnityEngine
         public WrapMode wrapMode = WrapMode.Default;
     }
 
+    [System.Serializable]
     public class AnimationState
     {
         public string name;
@@ -186,7 +187,7 @@ namespace UnityEngine
     // Legacy animation: playing a clip advances its time each frame; a WrapMode.Once clip stops at its end.
     public class Animation : Behaviour, System.Collections.IEnumerable
     {
-        private readonly Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
+        private List<AnimationState> m_states = new List<AnimationState>();
         private AnimationClip m_clip;
 
         public WrapMode wrapMode = WrapMode.Default;
@@ -200,14 +201,15 @@ namespace UnityEngine
 
         public AnimationState this[string name]
         {
-            get { AnimationState s; return m_states.TryGetValue(name, out s) ? s : null; }
+            get { return m_states.FirstOrDefault(s => s.name == name); }
         }
 
-        public System.Collections.IEnumerator GetEnumerator() { return m_states.Values.ToList().GetEnumerator(); }
+        public System.Collections.IEnumerator GetEnumerator() { return m_states.ToList().GetEnumerator(); }
 
         public void AddClip(AnimationClip clip, string newName)
         {
-            m_states[newName] = new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode };
+            m_states.RemoveAll(s => s.name == newName);
+            m_states.Add(new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode });
         }
 
         public bool Play() { return m_clip != null && Play(m_clip.name); }
@@ -216,7 +218,7 @@ namespace UnityEngine
         {
             AnimationState s = this[name];
             if (s == null) return false;
-            foreach (AnimationState other in m_states.Values) other.enabled = false;
+            foreach (AnimationState other in m_states) other.enabled = false;
             s.enabled = true;
             s.time = 0f;
             return true;
@@ -225,22 +227,27 @@ namespace UnityEngine
         public void CrossFade(string name) { Play(name); }
         public void CrossFade(string name, float fadeLength) { Play(name); }
 
-        public bool isPlaying { get { return m_states.Values.Any(s => s.enabled); } }
+        public bool isPlaying { get { return m_states.Any(s => s.enabled); } }
         public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
 
-        public void Stop() { foreach (AnimationState s in m_states.Values) s.enabled = false; }
+        public void Stop() { foreach (AnimationState s in m_states) s.enabled = false; }
         public void Stop(string name) { AnimationState s = this[name]; if (s != null) s.enabled = false; }
 
         internal void Tick(float dt)
         {
-            foreach (AnimationState s in m_states.Values.Where(s => s.enabled))
+            foreach (AnimationState s in m_states.Where(s => s.enabled))
             {
                 s.time += dt * s.speed;
                 WrapMode mode = s.wrapMode == WrapMode.Default ? wrapMode : s.wrapMode;
-                if (s.time >= s.length && (mode == WrapMode.Default || mode == WrapMode.Once))
+                if (s.time < s.length) continue;
+                if (mode == WrapMode.Default || mode == WrapMode.Once)
                 {
                     s.time = 0f;
                     s.enabled = false;
+                }
+                else if (mode == WrapMode.Loop)
+                {
+                    s.time -= s.length;
                 }
             }
         }

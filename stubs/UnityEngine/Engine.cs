@@ -95,7 +95,7 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> SceneObjects()
         {
-            return s_objects.Where(go => !go.m_destroyed && !go.m_isAsset).ToList();
+            return s_objects.Where(go => !go.m_destroyed && !go.transform.root.gameObject.m_isAsset).ToList();
         }
 
         internal static IEnumerable<Component> LiveComponents()
@@ -114,6 +114,7 @@ namespace UnityEngine
         internal static void Awaken(Component c)
         {
             MonoBehaviour mb = c as MonoBehaviour;
+            if (c is ParticleSystem) ((ParticleSystem)c).Play();   // play on awake: a system starts when its object wakes, a prefab's copy too
             if (mb == null || mb.m_destroyed) return;
             if (!mb.m_awoken)
             {
@@ -249,9 +250,13 @@ namespace UnityEngine
 
         private static void RunDestroys()
         {
-            List<KeyValuePair<Object, float>> due = s_pendingDestroys.Where(p => p.Value <= Time + 0.00001f).ToList();
-            s_pendingDestroys.RemoveAll(p => p.Value <= Time + 0.00001f);
-            foreach (KeyValuePair<Object, float> p in due) if (p.Key) DestroyNow(p.Key);
+            // Destroys asked for while destroying (e.g. in OnDestroy) are done in the same pass, before the next frame, as in Unity.
+            List<KeyValuePair<Object, float>> due;
+            while ((due = s_pendingDestroys.Where(p => p.Value <= Time + 0.00001f).ToList()).Count > 0)
+            {
+                s_pendingDestroys.RemoveAll(p => p.Value <= Time + 0.00001f);
+                foreach (KeyValuePair<Object, float> p in due) if (p.Key) DestroyNow(p.Key);
+            }
         }
 
         internal static void DestroyNow(Object obj)

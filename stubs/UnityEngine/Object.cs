@@ -100,7 +100,7 @@ namespace UnityEngine
         public bool activeSelf { get { return m_activeSelf; } }
         public bool activeInHierarchy
         {
-            get { return m_activeSelf && !m_destroyed && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy); }
+            get { return m_activeSelf && !m_destroyed && (m_transform.parent == null ? !m_isAsset : m_transform.parent.gameObject.activeInHierarchy); }
         }
 
         public void SetActive(bool value)

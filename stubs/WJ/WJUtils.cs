@@ -34,9 +34,11 @@ public static class WJUtils
     public static GameObject FindGameObjectByNameInAllChildren(GameObject root, string name)
     {
         if (root == null) return null;
+        // A direct child first, then each child's subtree (P004 finds MachineScoop/02 beside MachineScoop/01/02).
+        GameObject direct = FindGameObjectByName(root, name);
+        if (direct != null) return direct;
         foreach (Transform child in root.transform)
         {
-            if (child.name == name) return child.gameObject;
             GameObject found = FindGameObjectByNameInAllChildren(child.gameObject, name);
             if (found != null) return found;
         }
