@@ -844,7 +844,6 @@ public class P008Scene : PBase
                 isHasMouldInDish = false;
                 isChocolateReady = false;
 
-                isRegMoveChocolateToDish = false;
                 isRegMoveSeasonToDish = false;
                 for (int i = 1; i <= 4; i++)
                 {
