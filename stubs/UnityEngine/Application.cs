@@ -20,8 +20,6 @@ namespace UnityEngine
 
         public static string loadedLevelName { get; private set; }
         public static List<string> additiveLevels = new List<string>();
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
 
         public static string persistentDataPath
         {
@@ -95,7 +93,6 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { IPhonePlayer, Android, OSXEditor, WindowsEditor }
 
     public class AsyncOperation
     {
@@ -118,8 +115,6 @@ namespace UnityEngine
         public static float time { get { return Engine.Time; } }
         public static float deltaTime { get { return Engine.DeltaTime; } }
         public static float realtimeSinceStartup { get { return Engine.Time; } }
-        public static float timeSinceLevelLoad { get { return Engine.Time; } }
-        public static int frameCount { get { return Engine.FrameCount; } }
         public static float timeScale = 1f;
     }
 
@@ -189,22 +184,13 @@ namespace UnityEngine
             return sb.ToString();
         }
 
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
             string s;
             int v;
             return Values.TryGetValue(key, out s) && int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            string s;
-            float v;
-            return Values.TryGetValue(key, out s) && float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
         }
 
         public static string GetString(string key, string defaultValue = "")
@@ -214,7 +200,6 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Values[key] = value.ToString(CultureInfo.InvariantCulture); }
-        public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", CultureInfo.InvariantCulture); }
         public static void SetString(string key, string value) { Values[key] = value; }
 
         public static void Save()

@@ -17,7 +17,6 @@ namespace UnityEngine
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
     }
 
-    public class Shader : Object { }
 
     public class Material : Object
     {
@@ -25,7 +24,6 @@ namespace UnityEngine
 
         public int renderQueue = 3000;
         public Texture mainTexture;
-        public Shader shader;
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public void SetColor(string name, Color value) { m_colors[name] = value; }
@@ -38,8 +36,6 @@ namespace UnityEngine
 
         public bool enabled = true;
         public Material material { get { return m_material ?? (m_material = new Material()); } set { m_material = value; } }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
-        public Material[] materials { get { return new[] { material }; } }
     }
 
     public class MeshRenderer : Renderer { }
@@ -100,7 +96,6 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 1f;
         public float depth;
-        public int cullingMask = -1;
 
         public static Camera main
         {
@@ -159,9 +154,7 @@ namespace UnityEngine
 
         public void Play() { isPlaying = clip != null; }
         public void PlayDelayed(float delay) { Play(); }
-        public void PlayOneShot(AudioClip one, float volumeScale = 1f) { }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
     }
 
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
@@ -191,7 +184,6 @@ namespace UnityEngine
         private AnimationClip m_clip;
 
         public WrapMode wrapMode = WrapMode.Default;
-        public bool playAutomatically = true;
 
         public AnimationClip clip
         {

@@ -178,11 +178,6 @@ namespace UnityEngine
             }
         }
 
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            Engine.Walk(this, go => { if (go.activeInHierarchy) go.SendMessage(methodName, value, options); });
-        }
-
         public static GameObject Find(string name)
         {
             string[] path = name.Trim('/').Split('/');
@@ -199,11 +194,6 @@ namespace UnityEngine
                 if (t != null) return t.gameObject;
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return Engine.SceneObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
         }
 
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -298,11 +288,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine co in m_coroutines.Where(c => c.m_methodName == methodName)) co.m_done = true;
-        }
-
         public void StopAllCoroutines() { foreach (Coroutine co in m_coroutines) co.m_done = true; }
 
         public void Invoke(string methodName, float time) { m_invokes.Add(new Engine.Invocation(methodName, Time.time + time, -1f)); }
@@ -319,7 +304,6 @@ namespace UnityEngine
             foreach (Engine.Invocation i in m_invokes.Where(i => i.Method == methodName)) i.Cancelled = true;
         }
 
-        public bool IsInvoking(string methodName) { return m_invokes.Any(i => i.Method == methodName && !i.Cancelled); }
 
         public static void print(object message) { Debug.Log(message); }
     }

@@ -70,12 +70,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t.m_parent) if (t == other) return true;
-            return false;
-        }
-
         public Matrix4x4 localToWorldMatrix
         {
             get
@@ -114,7 +108,6 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint(p); }
         public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint(p); }
 
-        public void Translate(Vector3 delta) { localPosition += delta; }
 
         public void LookAt(Transform target) { LookAt(target.position); }
 
