@@ -11,13 +11,13 @@ public class P002Tests : GameTest
     private static P002Scene Start(bool guide)
     {
         GameObject bottom = Counter("P002", guide);
-        for (int i = 1; i <= 3; i++) StallKit.Node("bread001", Item("bread00" + i, bottom, -700f, i * 200f), typeof(UISprite));
-        for (int i = 1; i <= 2; i++) Item("hotdog00" + i, bottom, -500f + i * 150f, 700f);
+        for (int i = 1; i <= 3; i++) StallKit.Node("bread001", StallKit.Item("bread00" + i, bottom, -700f, i * 200f), typeof(UISprite));
+        for (int i = 1; i <= 2; i++) StallKit.Item("hotdog00" + i, bottom, -500f + i * 150f, 700f);
         GameObject grill = StallKit.Node("grill", bottom);
         grill.transform.localPosition = new Vector3(400f, 700f, 0f);
         StallKit.Node("container", grill);
         GameObject sauces = StallKit.Node("breadSauce", bottom);
-        for (int i = 1; i <= 4; i++) Item("00" + i, sauces, -700f + i * 200f, 1000f);
+        for (int i = 1; i <= 4; i++) StallKit.Item("00" + i, sauces, -700f + i * 200f, 1000f);
         P002Scene scene = StallKit.Start<P002Scene>();
         scene.hotDogTemplate = grill;   // a serialized field of the scene, hidden in the inspector
         return scene;
@@ -28,17 +28,17 @@ public class P002Tests : GameTest
     private static void Serve(Guest g, string[] sauces)
     {
         GameObject bottom = GameObject.Find("Screen_Bottom");
-        Drag(WJUtils.FindGameObjectByName(bottom, "bread001"), On(Dish));
+        Drag(WJUtils.FindGameObjectByName(bottom, "bread001"), Dish.transform.position);
         GameObject grill = GameObject.Find("grill/container");
-        Drag(GameObject.Find("hotdog001"), On(grill));
+        Drag(GameObject.Find("hotdog001"), grill.transform.position);
         Wait(2.5f);
-        Drag(grill.transform.GetChild(0).gameObject, On(Dish));
+        Drag(grill.transform.GetChild(0).gameObject, Dish.transform.position);
         foreach (string sauce in sauces)
         {
-            Drag(GameObject.Find("breadSauce/" + sauce.Replace("breadSauce", "")), On(Dish));
+            Drag(GameObject.Find("breadSauce/" + sauce.Replace("breadSauce", "")), Dish.transform.position);
             Wait(2f);
         }
-        Drag(Dish, On(g.MouthLocation));
+        Drag(Dish, StallKit.Mouth(g));
         Wait(3f);
     }
 
@@ -47,13 +47,13 @@ public class P002Tests : GameTest
     {
         UnityEngine.Random.InitState(11);   // here the first order has sauces (whatever it shows is built)
         Start(false);
-        Guest guest = Ready();
-        string[] order = Order(guest);
+        Guest guest = StallKit.ReadyGuest();
+        string[] order = StallKit.Order(guest);
 
         Serve(guest, order.Where(s => s.StartsWith("breadSauce")).ToArray());
 
         Assert.Equal(new[] { "bread001", "hotdog_1", "bread003" }, order.Take(3));
-        Assert.Equal(Paid(guest), (int)UserData.Instance.GetValue("TorvilorGold", 0));
+        Assert.Equal(Paid(guest), StallKit.Coins());
     }
 
     [Fact]
@@ -61,12 +61,12 @@ public class P002Tests : GameTest
     {
         Start(true);
         Wait(7f);   // the host's talk, then the guide
-        Guest guest = Ready();
+        Guest guest = StallKit.ReadyGuest();
 
-        Assert.Equal(new[] { "bread001", "hotdog_1", "bread003" }, Order(guest));
+        Assert.Equal(new[] { "bread001", "hotdog_1", "bread003" }, StallKit.Order(guest));
         Serve(guest, new string[0]);
 
-        Assert.Equal(Paid(guest), (int)UserData.Instance.GetValue("TorvilorGold", 0));
+        Assert.Equal(Paid(guest), StallKit.Coins());
         Assert.False((bool)UserData.Instance.GetValue("IsNewbieGuiding_P002", true));
     }
 }

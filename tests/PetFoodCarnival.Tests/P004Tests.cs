@@ -7,7 +7,7 @@ public class P004Tests : GameTest
 {
     private static GameObject Item(string name, GameObject parent, float x, float y, bool drag = true)
     {
-        UISprite sprite = StallPlay.Sprite(name, parent, name, x, y);
+        UISprite sprite = StallKit.Sprite(name, parent, name, x, y);
         if (drag) sprite.gameObject.AddComponent<DragItem>();
         return sprite.gameObject;
     }
@@ -15,7 +15,7 @@ public class P004Tests : GameTest
     // The stall as its scene holds it: buckets, corn bottles with their scoops, the popcorn machine, the bucket template.
     private static P004Scene Start(bool newbie)
     {
-        GameObject ui = StallPlay.Build("P004", newbie);
+        GameObject ui = StallKit.Build("P004", newbie);
         UserData.Instance.SetValue("House:P004_video_done", true);
         GameObject bottom = StallKit.Node("Screen_Bottom", ui);
         GameObject template = StallKit.Node("bucketPos", bottom, typeof(UISprite), typeof(DragObject));
@@ -64,28 +64,28 @@ public class P004Tests : GameTest
 
     private static void PutBucket(int size)
     {
-        StallPlay.DragTo(GameObject.Find("bucket_01/0" + size), Bucket.transform.position);
+        StallKit.Drag(GameObject.Find("bucket_01/0" + size), Bucket.transform.position);
         Engine.Run(0.5f);
     }
 
     // Corn from a bottle's scoop into the machine, then the button: the machine's scoop holds the popped corn.
     private static void Cook(int kind)
     {
-        StallPlay.DragTo(GameObject.Find("BottleScoop/00" + kind), GameObject.Find("CornInPos").transform.position);
+        StallKit.Drag(GameObject.Find("BottleScoop/00" + kind), GameObject.Find("CornInPos").transform.position);
         Engine.Run(2.5f);
-        StallPlay.Click(GameObject.Find("button01"));
+        StallKit.Click(GameObject.Find("button01"));
         Engine.Run(2.5f);
     }
 
     private static void Scoop(int kind)
     {
-        StallPlay.DragTo(GameObject.Find("MachineScoop/0" + kind), Bucket.transform.position);
+        StallKit.Drag(GameObject.Find("MachineScoop/0" + kind), Bucket.transform.position);
         Engine.Run(0.5f);
     }
 
     private static int[] Choices(Guest guest)
     {
-        string[] order = StallPlay.Order(guest);
+        string[] order = StallKit.Order(guest);
         string bucket = order.Single(s => s.StartsWith("bucket"));
         string corn = order.First(s => s.StartsWith("popcorn"));
         Assert.Equal(bucket[8] - '0', order.Count(s => s.StartsWith("popcorn")));
@@ -96,38 +96,30 @@ public class P004Tests : GameTest
     public void BucketFilledAsTheGuestOrderedIsEatenAndPaid()
     {
         Start(false);
-        Guest guest = StallPlay.WaitForGuest();
+        Guest guest = StallKit.ReadyGuest();
         int[] choice = Choices(guest);
 
         PutBucket(choice[0]);
         Cook(choice[1]);
         Scoop(choice[1]);
-        StallPlay.DragTo(Bucket, StallPlay.Mouth(guest));
-        Engine.Run(5f);
+        StallKit.Serve(Bucket, guest);
+        Engine.Run(4.5f);
 
-        Assert.True(StallPlay.Gold() > 0);
+        Assert.True(StallKit.Coins() > 0);
     }
 
     [Fact]
     public void GuideOrdersASmallBucketOfTheFirstPopcornAndEndsWhenServed()
     {
-        P004Scene scene = Start(true);
-        GameObject content;
-        float scale;
-        Recipe order;
-        scene.ShowRecipe(out content, out scale, out order);
-        Recipe expected = new Recipe();
-        expected.Add("bucket001_01");
-        expected.Add("popcorn001");
-        Assert.True(order == expected);
+        Assert.True(StallKit.Orders(Start(true), 1)[0].Recipe == StallKit.RecipeOf("bucket001_01", "popcorn001"));
 
-        Guest guest = StallPlay.WaitForGuest();
+        Guest guest = StallKit.ReadyGuest();
         Assert.Equal(new[] { 1, 1 }, Choices(guest));
         PutBucket(1);
         Cook(1);
         Scoop(1);
-        StallPlay.DragTo(Bucket, StallPlay.Mouth(guest));
-        Engine.Run(1f);
+        StallKit.Serve(Bucket, guest);
+        Engine.Run(0.5f);
 
         Assert.False((bool)UserData.Instance.GetValue("IsNewbieGuiding_P004", true));
     }
@@ -136,7 +128,7 @@ public class P004Tests : GameTest
     public void PopcornNeedsABucketTheLastBucketCountsAndOnlyAFilledBucketIsServed()
     {
         Start(false);
-        Guest guest = StallPlay.WaitForGuest();
+        Guest guest = StallKit.ReadyGuest();
         int[] choice = Choices(guest);
         int other = choice[0] % 3 + 1;
 
@@ -146,15 +138,15 @@ public class P004Tests : GameTest
 
         PutBucket(other);
         PutBucket(choice[0]);
-        StallPlay.DragTo(Bucket, StallPlay.Mouth(guest));
-        Engine.Run(1f);
+        StallKit.Serve(Bucket, guest);
+        Engine.Run(0.5f);
         Assert.True(guest.IsReadyEatFood);
 
         Scoop(choice[1]);
         PutBucket(other);
-        StallPlay.DragTo(Bucket, StallPlay.Mouth(guest));
-        Engine.Run(5f);
+        StallKit.Serve(Bucket, guest);
+        Engine.Run(4.5f);
 
-        Assert.True(StallPlay.Gold() > 0);
+        Assert.True(StallKit.Coins() > 0);
     }
 }

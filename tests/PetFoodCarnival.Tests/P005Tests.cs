@@ -7,7 +7,7 @@ public class P005Tests : GameTest
 {
     private static GameObject Item(string name, GameObject parent, string sprite, float x, float y)
     {
-        DragItem item = StallPlay.Sprite(name, parent, sprite, x, y).gameObject.AddComponent<DragItem>();
+        DragItem item = StallKit.Sprite(name, parent, sprite, x, y).gameObject.AddComponent<DragItem>();
         item.TouchSpriteName = sprite;
         return item.gameObject;
     }
@@ -15,12 +15,12 @@ public class P005Tests : GameTest
     // The stall as its scene holds it: the basket of wings and drumsticks, the fryer with its clips, sauces, the dish.
     private static P005Scene Start(bool newbie)
     {
-        GameObject ui = StallPlay.Build("P005", newbie);
+        GameObject ui = StallKit.Build("P005", newbie);
         UserData.Instance.SetValue("House:P005_video_done", true);
         GameObject bottom = StallKit.Node("Screen_Bottom", ui);
         StallKit.Node("FoodCountLabel", bottom, typeof(UILabel)).SetActive(false);
         StallKit.Node("sauceTemplate", bottom, typeof(UISprite)).SetActive(false);
-        GameObject dish = StallPlay.Sprite("dish", StallKit.Node("desk", ui), "dish", 300f, -300f).gameObject;
+        GameObject dish = StallKit.Sprite("dish", StallKit.Node("desk", ui), "dish", 300f, -300f).gameObject;
         dish.AddComponent<DragObject>();
         StallKit.Node("container", dish);
         dish.SetActive(false);
@@ -33,8 +33,8 @@ public class P005Tests : GameTest
             if (i <= 4) Item("0" + i, bottles, "sauceBottle00" + i, 400f + i * 100f, -600f);
         }
         P005Scene scene = new GameObject("PBase").AddComponent<P005Scene>();
-        scene.machineDrumPos = StallPlay.Sprite("drumPos", ui, "oil", -600f, 0f).gameObject;
-        scene.machineChickenPos = StallPlay.Sprite("chickenPos", ui, "oil", -300f, 0f).gameObject;
+        scene.machineDrumPos = StallKit.Sprite("drumPos", ui, "oil", -600f, 0f).gameObject;
+        scene.machineChickenPos = StallKit.Sprite("chickenPos", ui, "oil", -300f, 0f).gameObject;
         scene.clip01 = Item("clip01", ui, "clip001", -600f, -250f);
         scene.clip02 = Item("clip02", ui, "clip002", -300f, -250f);
         scene.bubble01 = StallKit.Node("bubble01", ui);
@@ -51,20 +51,20 @@ public class P005Tests : GameTest
     private static void Fry(string piece, int count)
     {
         GameObject pot = GameObject.Find(piece.StartsWith("drum") ? "drumPos" : "chickenPos");
-        for (int i = 1; i <= count; i++) StallPlay.DragTo(GameObject.Find(piece + i), pot.transform.position);
+        for (int i = 1; i <= count; i++) StallKit.Drag(GameObject.Find(piece + i), pot.transform.position);
         Engine.Run(2.5f);
     }
 
     // One piece with the fryer's clip (clip01 drumsticks, clip02 wings) onto the dish.
     private static void Clip(string clip)
     {
-        StallPlay.DragTo(GameObject.Find(clip), Dish.transform.position);
+        StallKit.Drag(GameObject.Find(clip), Dish.transform.position);
         Engine.Run(0.5f);
     }
 
     private static void Sauce(int bottle)
     {
-        StallPlay.DragTo(GameObject.Find("bottle/0" + bottle), Dish.transform.position);
+        StallKit.Drag(GameObject.Find("bottle/0" + bottle), Dish.transform.position);
         Engine.Run(1f);
     }
 
@@ -72,8 +72,8 @@ public class P005Tests : GameTest
     public void DishFilledAsTheGuestOrderedIsEatenAndPaid()
     {
         Start(false);
-        Guest guest = StallPlay.WaitForGuest();
-        string[] order = StallPlay.Order(guest);
+        Guest guest = StallKit.ReadyGuest();
+        string[] order = StallKit.Order(guest);
         bool wings = order.Contains("chickenWing_01");
         int count = int.Parse(order.Single(s => s.StartsWith("X")).Substring(1));
         string sauce = order.SingleOrDefault(s => s.StartsWith("sauceBottle"));
@@ -81,29 +81,22 @@ public class P005Tests : GameTest
         Fry(wings ? "chickenMove0" : "drumStickMove0", count);
         for (int i = 0; i < count; i++) Clip(wings ? "clip02" : "clip01");
         if (sauce != null) Sauce(sauce[sauce.Length - 1] - '0');
-        StallPlay.DragTo(Dish, StallPlay.Mouth(guest));
-        Engine.Run(5f);
+        StallKit.Serve(Dish, guest);
+        Engine.Run(4.5f);
 
-        Assert.True(StallPlay.Gold() > 0);
+        Assert.True(StallKit.Coins() > 0);
     }
 
     [Fact]
     public void GuideOrdersOneDrumstickAndEndsWhenServed()
     {
-        P005Scene scene = Start(true);
-        GameObject content;
-        float scale;
-        Recipe order;
-        scene.ShowRecipe(out content, out scale, out order);
-        Recipe expected = new Recipe();
-        expected.Add("drumstick_01");
-        Assert.True(order == expected);
+        Assert.True(StallKit.Orders(Start(true), 1)[0].Recipe == StallKit.RecipeOf("drumstick_01"));
 
-        Guest guest = StallPlay.WaitForGuest();
+        Guest guest = StallKit.ReadyGuest();
         Fry("drumStickMove0", 1);
         Clip("clip01");
-        StallPlay.DragTo(Dish, StallPlay.Mouth(guest));
-        Engine.Run(1f);
+        StallKit.Serve(Dish, guest);
+        Engine.Run(0.5f);
 
         Assert.False((bool)UserData.Instance.GetValue("IsNewbieGuiding_P005", true));
     }
@@ -112,10 +105,10 @@ public class P005Tests : GameTest
     public void DishTakesOneKindUpToThreePiecesThenOneSauce()
     {
         Start(false);
-        Guest guest = StallPlay.WaitForGuest();
+        Guest guest = StallKit.ReadyGuest();
         Sauce(1);
-        StallPlay.DragTo(Dish, StallPlay.Mouth(guest));
-        Engine.Run(1f);
+        StallKit.Serve(Dish, guest);
+        Engine.Run(0.5f);
         Assert.True(guest.IsReadyEatFood);
 
         Fry("drumStickMove0", 4);

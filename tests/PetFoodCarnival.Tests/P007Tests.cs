@@ -22,14 +22,14 @@ public class P007Tests : CounterTest
     // A food dragged onto the grill place: the scene's grilled food, once cooked.
     private static P007Barbecue Grill(string food, int place)
     {
-        Drag(GameObject.Find(food), Place(place).transform.position);
+        StallKit.Drag(GameObject.Find(food), Place(place).transform.position);
         Engine.Run(6f);
         return Place(place).GetComponentInChildren<P007Barbecue>();
     }
 
     private static void Spice(string bottle, Vector3 at)
     {
-        Drag(GameObject.Find(bottle), at);
+        StallKit.Drag(GameObject.Find(bottle), at);
         Engine.Run(3f);
     }
 
@@ -37,13 +37,12 @@ public class P007Tests : CounterTest
     public void FoodGrilledAndSpicedAsTheTipsShowIsEaten()
     {
         Open(guide: false);
-        Guest guest = ReadyGuest();
-        string[] order = Shown(guest);
+        Guest guest = StallKit.ReadyGuest();
+        string[] order = StallKit.Order(guest);
 
         P007Barbecue food = Grill(order[0].Replace("_cooked", ""), 3);
         Spice(order[1], Place(3).transform.position);
-        Drag(food.gameObject, Mouth(guest));
-        Engine.Run(0.5f);
+        StallKit.Serve(food.gameObject, guest);
 
         Assert.Equal("Eatting", food.name);
         Assert.Equal(PlayerState.Eat, guest.CurrentState);
@@ -53,17 +52,16 @@ public class P007Tests : CounterTest
     public void GuideOrdersTheFirstFoodWithTheFirstSpiceGrilledOnTheFirstPlace()
     {
         Open(guide: true);
-        Guest guest = ReadyGuest();
+        Guest guest = StallKit.ReadyGuest();
 
-        Drag(GameObject.Find("food001"), Place(2).transform.position);
+        StallKit.Drag(GameObject.Find("food001"), Place(2).transform.position);
         Engine.Run(0.5f);
         Assert.Equal(0, Place(2).transform.childCount);
         P007Barbecue food = Grill("food001", 1);
         Spice("bottle001", Place(1).transform.position);
-        Drag(food.gameObject, Mouth(guest));
-        Engine.Run(0.5f);
+        StallKit.Serve(food.gameObject, guest);
 
-        Assert.Equal(new[] { "food001_cooked", "bottle001" }, Shown(guest));
+        Assert.Equal(new[] { "food001_cooked", "bottle001" }, StallKit.Order(guest));
         Assert.Equal(PlayerState.Eat, guest.CurrentState);
         Assert.False((bool)UserData.Instance.GetValue("IsNewbieGuiding_P007", true));
     }
@@ -71,16 +69,11 @@ public class P007Tests : CounterTest
     [Fact]
     public void EveryOrderIsAFoodAndASpiceOnTheCounterAndTheTipsShowIt()
     {
-        P007Scene scene = Open(guide: false);
-        for (int i = 0; i < 60; i++)
+        foreach (var (recipe, shown) in StallKit.Orders(Open(guide: false), 60))
         {
-            GameObject content;
-            float scale;
-            Recipe recipe;
-            scene.ShowRecipe(out content, out scale, out recipe);
             string[] keys = recipe.Values.Keys.ToArray();
 
-            Assert.Equal(keys, content.GetComponentsInChildren<UISprite>().Select(s => s.spriteName));
+            Assert.Equal(keys, shown);
             Assert.NotNull(GameObject.Find(keys[0].Replace("_cooked", "")));
             Assert.NotNull(GameObject.Find(keys[1]));
             Assert.StartsWith("bottle", keys[1]);
@@ -91,16 +84,15 @@ public class P007Tests : CounterTest
     public void SpiceGoesToTheNearestFoodInReachAndOnlySpicedFoodIsServed()
     {
         Open(guide: false);
-        Guest guest = ReadyGuest();
+        Guest guest = StallKit.ReadyGuest();
         P007Barbecue first = Grill("food004", 2);
         P007Barbecue second = Grill("food005", 3);
-        Drag(GameObject.Find("food006"), Place(2).transform.position);
+        StallKit.Drag(GameObject.Find("food006"), Place(2).transform.position);
         Engine.Run(0.5f);
         Assert.Equal(1, Place(2).transform.childCount);
 
         Spice("bottle002", new Vector3(0f, 0.5f, 0f));
-        Drag(first.gameObject, Mouth(guest));
-        Engine.Run(0.5f);
+        StallKit.Serve(first.gameObject, guest);
         Assert.False(first.IsPutSpices || second.IsPutSpices);
         Assert.True(guest.IsReadyEatFood);
         Assert.Equal("food004", first.name);
@@ -112,7 +104,7 @@ public class P007Tests : CounterTest
         Assert.True(second.IsPutSpices);
         Assert.True(second.CalcRecipe() != first.CalcRecipe());
 
-        Drag(second.gameObject, GameObject.Find("Trash/point").transform.position);
+        StallKit.Drag(second.gameObject, StallKit.TrashPoint);
         Engine.Run(1f);
         Assert.False(second);
     }

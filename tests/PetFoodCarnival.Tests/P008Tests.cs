@@ -9,28 +9,9 @@ public static class SweetStall
     /// <summary>The common scene with the guests' map and the trash; returns the scene's Screen_Bottom.</summary>
     public static GameObject Build(string page, bool guide)
     {
-        GameObject ui = StallKit.Build();
-        UserData.Instance.SetValue("IsNewbieGuiding_" + page, guide);
-        PathFinding map = GameObject.Find("Art").AddComponent<PathFinding>();
-        map.MapOffsetX = -10f;
-        map.MapOffsetZ = -15f;
-        map.MapWidth = map.MapHeight = 20f;
-        map.Dirty = true;
-        Engine.Step();
-        GameObject trash = StallKit.Node("Trash", ui);
-        trash.transform.localPosition = new Vector3(900f, 300f, 0f);
-        foreach (string part in new[] { "front", "back", "point" }) StallKit.Node(part, trash, typeof(UISprite));
-        trash.AddComponent<Trash>();
+        GameObject ui = StallKit.Build(page, guide);
+        StallKit.Trash(ui, 900f, 300f);
         return StallKit.Node("Screen_Bottom", ui);
-    }
-
-    /// <summary>An ingredient the player drags: a sprite with its collider.</summary>
-    public static DragItem Item(string name, GameObject parent, float x, float y)
-    {
-        GameObject go = StallKit.Node(name, parent, typeof(UISprite), typeof(BoxCollider), typeof(DragItem));
-        go.GetComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
-        go.transform.localPosition = new Vector3(x, y, 0f);
-        return go.GetComponent<DragItem>();
     }
 
     /// <summary>A hidden object the scene copies (what goes into the dish, the dish, the pan), with a container if asked.</summary>
@@ -43,73 +24,10 @@ public static class SweetStall
         return go;
     }
 
-    /// <summary>The player presses the object, drags it onto the target as the UI camera sees it, moves on a little, lets go.</summary>
-    public static void Drag(GameObject go, Vector3 to)
-    {
-        Camera ui = UICamera.mainCamera;
-        Vector2 end = ui.WorldToScreenPoint(to);
-        UICamera.currentTouch = new UICamera.MouseOrTouch { pos = ui.WorldToScreenPoint(go.transform.position) };
-        go.SendMessage("OnPress", true);
-        Engine.Run(0.2f);
-        go.SendMessage("OnDragStart");
-        UICamera.currentTouch.pos = end;
-        go.SendMessage("OnDrag", end - (Vector2)ui.WorldToScreenPoint(go.transform.position));
-        go.SendMessage("OnDrag", new Vector2(1f, 0f));
-        go.SendMessage("OnDragEnd");
-        go.SendMessage("OnPress", false);
-    }
-
     public static void Drag(string item, GameObject target, float wait)
     {
-        Drag(GameObject.Find(item), target.transform.position);
+        StallKit.Drag(GameObject.Find(item), target.transform.position);
         Engine.Run(wait);
-    }
-
-    public static Vector3 Trash { get { return GameObject.Find("Trash/point").transform.position; } }
-
-    /// <summary>Runs the stall until a guest waits at the counter with the order shown.</summary>
-    public static Guest ReadyGuest()
-    {
-        for (int i = 0; i < 600; i++)
-        {
-            Guest guest = UnityEngine.Object.FindObjectsOfType<Guest>().FirstOrDefault(g => g.IsReadyEatFood);
-            if (guest != null)
-            {
-                Engine.Run(0.5f);
-                return guest;
-            }
-            Engine.Run(0.1f);
-        }
-        throw new Xunit.Sdk.XunitException("no guest came to the counter");
-    }
-
-    /// <summary>The sprites of the order in the guest's tips.</summary>
-    public static string[] Shown(Guest guest)
-    {
-        RecipeTips tips = UnityEngine.Object.FindObjectsOfType<RecipeTips>().Single(t => t.TargetGuest == guest);
-        return tips.transform.Find("location").GetComponentsInChildren<UISprite>().Select(s => s.spriteName).ToArray();
-    }
-
-    /// <summary>The dish dragged to the guest's mouth (as the UI camera sees it).</summary>
-    public static void Serve(GameObject dish, Guest guest)
-    {
-        Vector3 screen = Camera.main.WorldToScreenPoint(guest.MouthLocation.transform.position);
-        screen.z = 0f;
-        Drag(dish, UICamera.mainCamera.ScreenToWorldPoint(screen));
-        Engine.Run(0.5f);
-    }
-
-    /// <summary>The orders the scene gives, with the sprites its tips show.</summary>
-    public static (Recipe, string[])[] Orders(PBase scene, int count)
-    {
-        return Enumerable.Range(0, count).Select(i =>
-        {
-            GameObject content;
-            float scale;
-            Recipe recipe;
-            scene.ShowRecipe(out content, out scale, out recipe);
-            return (recipe, content.GetComponentsInChildren<UISprite>().Select(s => s.spriteName).ToArray());
-        }).ToArray();
     }
 }
 
@@ -122,8 +40,8 @@ public class P008Tests : GameTest
         UserData.Instance.SetValue("House:P008_video_done", true);   // played free by video: no MiniStore
         SweetStall.Hidden("dish", bottom, 0f, -200f, true, typeof(UISprite), typeof(BoxCollider), typeof(DragObject));
         GameObject pan = SweetStall.Hidden("pan", bottom, -500f, -200f, true, typeof(SkeletonAnimation), typeof(RenderQueueAdjust), typeof(BoxCollider), typeof(DragItem));
-        SweetStall.Item("SmallChocolateA", bottom, -900f, -600f).TouchSpriteName = "chocolateA002";
-        SweetStall.Item("SmallChocolateB", bottom, -750f, -600f).TouchSpriteName = "chocolateB002";
+        StallKit.Item("SmallChocolateA", bottom, -900f, -600f).GetComponent<DragItem>().TouchSpriteName = "chocolateA002";
+        StallKit.Item("SmallChocolateB", bottom, -750f, -600f).GetComponent<DragItem>().TouchSpriteName = "chocolateB002";
         GameObject seasoning = StallKit.Node("seasoning", bottom);
         StallKit.Node("Pos", seasoning);
         GameObject moulds = StallKit.Node("mouldmove", bottom);
@@ -131,10 +49,10 @@ public class P008Tests : GameTest
         GameObject seasoned = StallKit.Node("seasoning_02", bottom);
         for (int i = 1; i <= 6; i++)
         {
-            StallKit.Node<UISprite>("01_f", SweetStall.Item("0" + i, moulds, -500f + i * 110f, -650f).gameObject);
+            StallKit.Node<UISprite>("01_f", StallKit.Item("0" + i, moulds, -500f + i * 110f, -650f));
             foreach (string suffix in new[] { "", "_b", "_w" }) SweetStall.Hidden("0" + i + suffix, chocolate);
             if (i > 4) continue;
-            SweetStall.Item("0" + i, seasoning, 300f + i * 120f, -600f);
+            StallKit.Item("0" + i, seasoning, 300f + i * 120f, -600f);
             SweetStall.Hidden("0" + i, seasoned);
         }
         StallKit.Node<UILabel>("nothing", bottom);
@@ -155,7 +73,7 @@ public class P008Tests : GameTest
     {
         SweetStall.Drag("mouldmove/0" + mould, Dish, 0.5f);
         SweetStall.Drag(white ? "SmallChocolateB" : "SmallChocolateA", Pan, 1.5f);
-        SweetStall.Drag(Pan, Dish.transform.position);
+        StallKit.Drag(Pan, Dish.transform.position);
         Engine.Run(5f);
         SweetStall.Drag("seasoning/0" + seasoning, Dish, 2.5f);
     }
@@ -166,13 +84,13 @@ public class P008Tests : GameTest
         Open(guide: false);
         for (int round = 0; round < 2; round++)   // a fresh dish each round, the same pan
         {
-            Guest guest = SweetStall.ReadyGuest();
-            string[] order = SweetStall.Shown(guest);   // chocolate00<mould>_<B|W>, seasoning_placed_00<n>
+            Guest guest = StallKit.ReadyGuest();
+            string[] order = StallKit.Order(guest);   // chocolate00<mould>_<B|W>, seasoning_placed_00<n>
 
             Make(order[0][11], order[0].EndsWith("_W"), order[1].Last());
             GameObject dish = Dish;
             Assert.Equal(2, dish.transform.Find("container").childCount);   // the chocolate (the mould gone) and the seasoning
-            SweetStall.Serve(dish, guest);
+            StallKit.Serve(dish, guest);
 
             Assert.Equal("Eatting", dish.name);
             Assert.Equal(PlayerState.Eat, guest.CurrentState);
@@ -184,12 +102,12 @@ public class P008Tests : GameTest
     public void GuideOrdersWhiteChocolateInTheFirstMouldAndTheLastMouldPutCounts()
     {
         Open(guide: true);
-        Guest guest = SweetStall.ReadyGuest();
-        string[] order = SweetStall.Shown(guest);
+        Guest guest = StallKit.ReadyGuest();
+        string[] order = StallKit.Order(guest);
 
         SweetStall.Drag("mouldmove/03", Dish, 0.5f);
         Make('1', true, '1');
-        SweetStall.Serve(Dish, guest);
+        StallKit.Serve(Dish, guest);
 
         Assert.Equal(new[] { "chocolate001_W", "seasoning_placed_001" }, order);
         Assert.Equal(PlayerState.Eat, guest.CurrentState);   // in the guide a wrong dish is not eaten
@@ -199,7 +117,7 @@ public class P008Tests : GameTest
     [Fact]
     public void EveryOrderIsAMouldAChocolateAndASeasoningAsTheTipsShowThem()
     {
-        var orders = SweetStall.Orders(Open(guide: false), 60);
+        var orders = StallKit.Orders(Open(guide: false), 60);
         foreach (var (recipe, shown) in orders)
         {
             string mould = recipe.Values.Keys.Single(k => k.StartsWith("mould00"));
@@ -221,21 +139,21 @@ public class P008Tests : GameTest
         Open(guide: false);
         GameObject pan = Pan;
         GameObject dish = Dish;
-        SweetStall.Drag(pan, SweetStall.Trash);
+        StallKit.Drag(pan, StallKit.TrashPoint);
         Engine.Run(0.5f);
         SweetStall.Drag("SmallChocolateA", pan, 1.5f);
-        SweetStall.Drag(pan, dish.transform.position);
+        StallKit.Drag(pan, dish.transform.position);
         SweetStall.Drag("seasoning/01", dish, 2.5f);
         Assert.Equal(0, dish.transform.Find("container").childCount);
         Assert.True(pan);
 
-        SweetStall.Drag(pan, SweetStall.Trash);
-        SweetStall.Drag(dish, SweetStall.Trash);
+        StallKit.Drag(pan, StallKit.TrashPoint);
+        StallKit.Drag(dish, StallKit.TrashPoint);
         Engine.Run(1f);
         Assert.False(pan);
         Assert.True(dish);
         SweetStall.Drag("mouldmove/02", dish, 0.5f);
-        SweetStall.Drag(dish, SweetStall.Trash);
+        StallKit.Drag(dish, StallKit.TrashPoint);
         Engine.Run(1f);
 
         Assert.False(dish);

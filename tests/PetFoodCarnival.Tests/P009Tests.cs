@@ -19,11 +19,11 @@ public class P009Tests : GameTest
         for (int i = 1; i <= 6; i++)
         {
             string name = "0" + i;
-            if (i <= 4) SweetStall.Item(name, cakes, -900f + i * 110f, -650f);
+            if (i <= 4) StallKit.Item(name, cakes, -900f + i * 110f, -650f);
             // A bottle's nozzle: its second trigger point, turned off while the bottle is held.
-            StallKit.Node("nozzle", SweetStall.Item(name, bottles, -400f + i * 110f, -650f).gameObject).transform.localPosition = new Vector3(0f, 60f, 0f);
+            StallKit.Node("nozzle", StallKit.Item(name, bottles, -400f + i * 110f, -650f)).transform.localPosition = new Vector3(0f, 60f, 0f);
             SweetStall.Hidden(name, creams);
-            SweetStall.Item(name, seasonings, 250f + i * 110f, -650f);
+            StallKit.Item(name, seasonings, 250f + i * 110f, -650f);
             SweetStall.Hidden(name, i <= 3 ? fruits : toppings);
         }
         P009Scene scene = StallKit.Start<P009Scene>();
@@ -52,12 +52,12 @@ public class P009Tests : GameTest
         Open(guide: false);
         for (int round = 0; round < 2; round++)   // a fresh dish each round (with seed 7: a fruit, then a topping)
         {
-            Guest guest = SweetStall.ReadyGuest();
-            string[] order = SweetStall.Shown(guest);   // cake00<n>, Cream00<n>, seasoning_placed_00<n>
+            Guest guest = StallKit.ReadyGuest();
+            string[] order = StallKit.Order(guest);   // cake00<n>, Cream00<n>, seasoning_placed_00<n>
 
             Make(order[0].Last(), order[1].Last(), order[2].Last());
             GameObject dish = Dish;
-            SweetStall.Serve(dish, guest);
+            StallKit.Serve(dish, guest);
 
             Assert.Equal("Eatting", dish.name);
             Assert.Equal(PlayerState.Eat, guest.CurrentState);
@@ -69,11 +69,11 @@ public class P009Tests : GameTest
     public void GuideOrdersTheFirstCakeCreamAndFruit()
     {
         Open(guide: true);
-        Guest guest = SweetStall.ReadyGuest();
-        string[] order = SweetStall.Shown(guest);
+        Guest guest = StallKit.ReadyGuest();
+        string[] order = StallKit.Order(guest);
 
         Make('1', '1', '1');
-        SweetStall.Serve(Dish, guest);
+        StallKit.Serve(Dish, guest);
 
         Assert.Equal(new[] { "cake001", "Cream001", "seasoning_placed_001" }, order);
         Assert.Equal(PlayerState.Eat, guest.CurrentState);   // in the guide a wrong dish is not eaten
@@ -83,7 +83,7 @@ public class P009Tests : GameTest
     [Fact]
     public void EveryOrderIsACakeACreamAndASeasoningOnTheCounterAsTheTipsShowThem()
     {
-        foreach (var (recipe, shown) in SweetStall.Orders(Open(guide: false), 60))
+        foreach (var (recipe, shown) in StallKit.Orders(Open(guide: false), 60))
         {
             Assert.Equal(shown, recipe.Values.Keys);
             Assert.All(recipe.Values.Values, n => Assert.Equal(1, n));
@@ -97,10 +97,10 @@ public class P009Tests : GameTest
     public void CreamGoesOnlyOnACakeSeasoningsOnlyOnCreamAndOnlyAStartedDishGoesToTheTrash()
     {
         Open(guide: false);
-        Guest guest = SweetStall.ReadyGuest();
+        Guest guest = StallKit.ReadyGuest();
         GameObject dish = Dish;
         GameObject container = dish.transform.Find("container").gameObject;
-        SweetStall.Drag(dish, SweetStall.Trash);
+        StallKit.Drag(dish, StallKit.TrashPoint);
         Engine.Run(0.5f);
         SweetStall.Drag("bottle/02", dish, 2.5f);
         Assert.Equal(0, container.transform.childCount);
@@ -113,13 +113,13 @@ public class P009Tests : GameTest
         Assert.Equal(2, container.transform.childCount);
         // A topping (4-6) is poured with its effect and makes the cake whole as a fruit (1-3) does.
         SweetStall.Drag("seasoning_move/05", dish, 2.5f);
-        SweetStall.Serve(dish, guest);
+        StallKit.Serve(dish, guest);
         Assert.Equal("Eatting", dish.name);
 
         Engine.Run(2f);
         SweetStall.Drag("cakemove/03", Dish, 0.5f);
         dish = Dish;
-        SweetStall.Drag(dish, SweetStall.Trash);
+        StallKit.Drag(dish, StallKit.TrashPoint);
         Engine.Run(1f);
         Assert.False(dish);
         Assert.Equal(0, Dish.transform.Find("container").childCount);

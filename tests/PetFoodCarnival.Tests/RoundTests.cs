@@ -36,6 +36,20 @@ public class RoundTests : GameTest
         return Application.loadedLevelName;
     }
 
+    /// <summary>Serves the next guests what their tips show and lets the round end; returns what they paid.</summary>
+    private static int ServeGuests(int count)
+    {
+        int paid = 0;
+        for (int i = 0; i < count; i++)
+        {
+            Guest guest = StallKit.ReadyGuest();
+            paid += Paid(guest);
+            Serve(guest);
+        }
+        Wait(8f);
+        return paid;
+    }
+
     [Fact]
     public void ARoundServedInFullEndsWithThreeHeartsTheirCoinsExperienceAndAStar()
     {
@@ -43,14 +57,7 @@ public class RoundTests : GameTest
         Start(false);
         Wait(0.5f);
         Assert.Equal("0/4", Label("GuestInfo", "label"));
-        int paid = 0;
-        for (int i = 0; i < 4; i++)
-        {
-            Guest guest = Ready();
-            paid += Paid(guest);
-            Serve(guest);
-        }
-        Wait(8f);
+        int paid = ServeGuests(4);
 
         Assert.Equal("4/4", Label("GuestInfo", "label"));
         Assert.Equal("4/4", Label("evaluation(Clone)", "guestcount"));
@@ -67,21 +74,14 @@ public class RoundTests : GameTest
     public void AWrongDishOrALongWaitSendsTheGuestAwayAngryAndUnpaidAndCostsHearts()
     {
         Start(false);
-        Guest wronged = Ready();
-        Serve(wronged, new[] { "food001", "food002" }.First(f => !Order(wronged).Contains(f)));
-        Guest waiting = Ready();
+        Guest wronged = StallKit.ReadyGuest();
+        Serve(wronged, new[] { "food001", "food002" }.First(f => !StallKit.Order(wronged).Contains(f)));
+        Guest waiting = StallKit.ReadyGuest();
         waiting.StayTime = 0.5f;   // its 35 s of patience all but gone
         Wait(1.5f);
         Assert.False(waiting.IsReadyEatFood);
         Assert.Empty(Object.FindObjectsOfType<RecipeTips>().Where(t => t.TargetGuest == waiting));
-        int paid = 0;
-        for (int i = 0; i < 2; i++)
-        {
-            Guest guest = Ready();
-            paid += Paid(guest);
-            Serve(guest);
-        }
-        Wait(8f);
+        int paid = ServeGuests(2);
 
         Assert.True(wronged.IsEatAngry);
         Assert.False(waiting.IsEatAngry);
@@ -94,7 +94,7 @@ public class RoundTests : GameTest
     public void TheFirstPlayGuidesOneGuestWhoWaitsAndRefusesAWrongDishWhichTheTrashKeeps()
     {
         P001Scene scene = Start(true);
-        Guest guest = Ready();
+        Guest guest = StallKit.ReadyGuest();
         Wait(7f);   // the host's talk
 
         Assert.NotNull(Object.FindObjectOfType<GameGuide>());
@@ -103,7 +103,7 @@ public class RoundTests : GameTest
         Serve(guest, "food001");
         Assert.True(guest.IsReadyEatFood);
         GameObject dish = Dish;
-        Drag(dish, On(GameObject.Find("Trash/point")));
+        Drag(dish, StallKit.TrashPoint);
         Wait(1f);
         Assert.True(dish);
         Assert.True(scene.IsNewbieGuiding());
@@ -115,12 +115,12 @@ public class RoundTests : GameTest
         Start(false);
         Wait(0.5f);
         GameObject empty = Dish;
-        Vector3 trash = On(GameObject.Find("Trash/point"));
+        Vector3 trash = StallKit.TrashPoint;
         Drag(empty, trash);
         Wait(1f);
         Assert.True(empty);
 
-        Drag(GameObject.Find("bread1"), On(empty));
+        Drag(GameObject.Find("bread1"), empty.transform.position);
         Drag(empty, trash);
         Wait(1f);
 

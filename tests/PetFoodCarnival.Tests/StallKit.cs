@@ -6,6 +6,8 @@ using UnityEngine;
 /// What the scenes and prefabs hold around a scene script (PBase and its subclasses): the UI Root and cameras, the Art
 /// node with its house points, the common prefabs (game menu, gold, dialog box, guest info, recipe tips, evaluation,
 /// guide), the animals and their hats and glasses, and blank particle prefabs. Built as the prefabs would hold them.
+/// Then what the stall tests share: the walkable map and the trash, the items the player drags, the player's drags and
+/// taps, the guest ready at the counter with its order and mouth, the scene's orders, and the coins saved.
 /// </summary>
 public static class StallKit
 {
@@ -76,6 +78,148 @@ public static class StallKit
         T scene = new GameObject("PBase").AddComponent<T>();
         Engine.Step();
         return scene;
+    }
+
+    /// <summary>A stall's common scene on its first play (the newbie guide) or a later one, with the walkable map the
+    /// guests need on its Art: 20 m square around the counter's queue points.</summary>
+    public static GameObject Build(string page, bool guide)
+    {
+        GameObject ui = Build();
+        UserData.Instance.SetValue("IsNewbieGuiding_" + page, guide);
+        PathFinding map = GameObject.Find("Art").AddComponent<PathFinding>();
+        map.MapOffsetX = -10f;
+        map.MapOffsetZ = -15f;
+        map.MapWidth = map.MapHeight = 20f;
+        map.Dirty = true;
+        Engine.Step();
+        return ui;
+    }
+
+    /// <summary>The trash as the scenes hold it, at x, y (UI pixels): its front and back and the point it takes things to.</summary>
+    public static void Trash(GameObject parent, float x, float y)
+    {
+        GameObject trash = Node("Trash", parent);
+        trash.transform.localPosition = new Vector3(x, y, 0f);
+        Node("front", trash, typeof(UISprite));
+        Node("back", trash, typeof(UISprite));
+        Node("point", trash);
+        trash.AddComponent<Trash>();
+    }
+
+    /// <summary>Where the trash takes what is dropped on it.</summary>
+    public static Vector3 TrashPoint { get { return GameObject.Find("Trash/point").transform.position; } }
+
+    /// <summary>A sprite showing the sprite named, at x, y (UI pixels).</summary>
+    public static UISprite Sprite(string name, GameObject parent, string sprite, float x, float y)
+    {
+        UISprite s = Node<UISprite>(name, parent);
+        s.spriteName = sprite;
+        s.transform.localPosition = new Vector3(x, y, 0f);
+        return s;
+    }
+
+    /// <summary>Something the player drags, at x, y (UI pixels): a sprite with its collider.</summary>
+    public static GameObject Item(string name, GameObject parent, float x, float y)
+    {
+        GameObject go = Node(name, parent, typeof(UISprite), typeof(BoxCollider), typeof(DragItem));
+        go.GetComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
+        go.transform.localPosition = new Vector3(x, y, 0f);
+        return go;
+    }
+
+    /// <summary>The player presses the object, drags it onto the target as the UI camera sees it (the scene's OnMoving
+    /// looks where it is on each move), moves on a little, lets go.</summary>
+    public static void Drag(GameObject go, Vector3 to)
+    {
+        Camera ui = UICamera.mainCamera;
+        Vector2 end = ui.WorldToScreenPoint(to);
+        UICamera.currentTouch = new UICamera.MouseOrTouch { pos = ui.WorldToScreenPoint(go.transform.position) };
+        go.SendMessage("OnPress", true);
+        Engine.Run(0.2f);
+        go.SendMessage("OnDragStart");
+        UICamera.currentTouch.pos = end;
+        go.SendMessage("OnDrag", end - (Vector2)ui.WorldToScreenPoint(go.transform.position));
+        go.SendMessage("OnDrag", new Vector2(1f, 0f));
+        go.SendMessage("OnDragEnd");
+        go.SendMessage("OnPress", false);
+    }
+
+    /// <summary>The player taps the object: presses it where it is and lets go.</summary>
+    public static void Click(GameObject go)
+    {
+        UICamera.currentTouch = new UICamera.MouseOrTouch { pos = UICamera.mainCamera.WorldToScreenPoint(go.transform.position) };
+        go.SendMessage("OnPress", true);
+        go.SendMessage("OnPress", false);
+    }
+
+    /// <summary>The dish dragged to the guest's mouth; the guest takes it (or not) in half a second.</summary>
+    public static void Serve(GameObject dish, Guest guest)
+    {
+        Drag(dish, Mouth(guest));
+        Engine.Run(0.5f);
+    }
+
+    /// <summary>Runs the stall until a guest waits at the counter with its order shown.</summary>
+    public static Guest ReadyGuest()
+    {
+        for (int i = 0; i < 600; i++)
+        {
+            Guest guest = UnityEngine.Object.FindObjectsOfType<Guest>().FirstOrDefault(g => g.IsReadyEatFood);
+            if (guest != null)
+            {
+                Engine.Run(0.5f);
+                return guest;
+            }
+            Engine.Run(0.1f);
+        }
+        throw new Xunit.Sdk.XunitException("no guest came to the counter");
+    }
+
+    /// <summary>The order as the guest's tips show it: the sprites in its box, then the labels (a count, where a stall has one).</summary>
+    public static string[] Order(Guest guest)
+    {
+        RecipeTips tips = UnityEngine.Object.FindObjectsOfType<RecipeTips>().Single(t => t.TargetGuest == guest);
+        Transform box = tips.transform.Find("location");
+        return box.GetComponentsInChildren<UISprite>().Select(s => s.spriteName)
+            .Concat(box.GetComponentsInChildren<UILabel>().Select(l => l.text)).ToArray();
+    }
+
+    /// <summary>The orders the scene gives (PBase.ShowRecipe), each with the sprites its tips show.</summary>
+    public static (Recipe Recipe, string[] Shown)[] Orders(PBase scene, int count)
+    {
+        return Enumerable.Range(0, count).Select(i =>
+        {
+            GameObject content;
+            float scale;
+            Recipe recipe;
+            scene.ShowRecipe(out content, out scale, out recipe);
+            return (recipe, content.GetComponentsInChildren<UISprite>().Select(s => s.spriteName).ToArray());
+        }).ToArray();
+    }
+
+    /// <summary>A recipe of one of each key.</summary>
+    public static Recipe RecipeOf(params string[] keys)
+    {
+        Recipe recipe = new Recipe();
+        foreach (string key in keys)
+        {
+            recipe.Add(key);
+        }
+        return recipe;
+    }
+
+    /// <summary>The guest's mouth where the UI camera sees it.</summary>
+    public static Vector3 Mouth(Guest guest)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(guest.MouthLocation.transform.position);
+        screen.z = 0f;
+        return UICamera.mainCamera.ScreenToWorldPoint(screen);
+    }
+
+    /// <summary>The coins saved: what the guests paid.</summary>
+    public static int Coins()
+    {
+        return (int)UserData.Instance.GetValue("TorvilorGold", 0);
     }
 
     private static GameObject Particle(string path)
