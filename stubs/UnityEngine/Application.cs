@@ -248,7 +248,7 @@ namespace UnityEngine
             if (s_assets.TryGetValue(path, out asset)) return type.IsInstanceOfType(asset) ? asset : null;
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type.IsAbstract) return null;
             Object placeholder = (Object)Activator.CreateInstance(type, true);
-            placeholder.name = path;
+            placeholder.name = Path.GetFileName(path);
             return placeholder;
         }
 

@@ -98,7 +98,7 @@ public class CommonTests : GameTest
 
         AudioSource source = guest.GetComponent<AudioSource>();
         Assert.True(source.isPlaying);
-        Assert.Equal("Audio/general/V_boy013", source.clip.name);
+        Assert.Equal("V_boy013", source.clip.name);
         Assert.Equal(120f, source.maxDistance);
     }
 
