@@ -13,7 +13,7 @@ namespace Holoville.HOTween
 
         static HOTween()
         {
-            Engine.AddTweenEngine(Update, Clear);
+            Engine.AddHooks(Update, Clear);
         }
 
         /// <summary>Tweens the properties or fields named in the parms from their current values; starts at once.</summary>

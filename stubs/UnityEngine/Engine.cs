@@ -82,10 +82,11 @@ namespace UnityEngine
             DeltaTime = 0f;
             FrameCount = 0;
             Application.Reset();
+            Input.KeysUp.Clear();
         }
 
-        /// <summary>Registers a tween engine that the loop drives after the coroutines.</summary>
-        public static void AddTweenEngine(Action<float> update, Action reset)
+        /// <summary>Registers a part that the loop drives after the coroutines (a tween engine) or that Reset clears (either may be null).</summary>
+        public static void AddHooks(Action<float> update, Action reset)
         {
             s_tweenEngines += update;
             s_resetHooks += reset;

@@ -1,4 +1,5 @@
-// Stand-in for the maker's SDK (WJ/LB library): WJSound2D, the sound device: plain, it logs what it plays and keeps the play state.
+// Stand-in for the maker's SDK (WJ/LB library): WJSound2D, the sound device: plain, it logs what it plays and keeps the play state
+// (a loop plays until stopped, a one-shot effect for its 1 s placeholder length in the frame loop).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,7 +11,13 @@ public static class WJSound2D
 
     private static bool s_mute;
     private static int s_nextId;
-    private static readonly Dictionary<int, string> s_playing = new Dictionary<int, string>();
+    private const float PlaceholderLength = 1f;
+    private static readonly Dictionary<int, float> s_playingUntil = new Dictionary<int, float>();
+
+    static WJSound2D()
+    {
+        Engine.AddHooks(null, s_playingUntil.Clear);
+    }
 
     public static bool Mute
     {
@@ -30,7 +37,7 @@ public static class WJSound2D
     public static int PlayEffect(string path, bool loop, float volume = 1f, float delay = 0f)
     {
         Debug.Log("WJSound2D.PlayEffect: " + path + (loop ? " (loop)" : string.Empty));
-        s_playing[++s_nextId] = path;
+        s_playingUntil[++s_nextId] = loop ? float.PositiveInfinity : Engine.Time + delay + PlaceholderLength;
         return s_nextId;
     }
 
@@ -39,8 +46,13 @@ public static class WJSound2D
         Debug.Log("WJSound2D.PlayEffectOneShot: " + path);
     }
 
-    public static void StopEffect(int id) { s_playing.Remove(id); }
-    public static bool IsPlaying(int id) { return s_playing.ContainsKey(id); }
+    public static void StopEffect(int id) { s_playingUntil.Remove(id); }
+
+    public static bool IsPlaying(int id)
+    {
+        float until;
+        return s_playingUntil.TryGetValue(id, out until) && Engine.Time < until;
+    }
     public static void PauseEffect(int id) { }
     public static void ResumeEffect(int id) { }
 }

@@ -36,7 +36,9 @@ public class GoldTests : GameTest
         UILabel counter = gold.Number.GetComponent<UILabel>();
         Assert.Equal("100", counter.text);
 
-        gold.PlusGold(50, Color.green);
+        // Each payment plays the coin sound: the first one's has ended by the second.
+        const string coinSound = "WJSound2D.PlayEffect: Audio/general/005";
+        Assert.Contains(coinSound, Output(() => gold.PlusGold(50, Color.green)));
 
         Assert.Equal(150, Saved());
         Assert.Single(Floating(gold, "+50"));
@@ -46,7 +48,7 @@ public class GoldTests : GameTest
         Assert.Equal("150", counter.text);
         Assert.Empty(Floating(gold, "+50"));
 
-        gold.MinusGold(30);
+        Assert.Contains(coinSound, Output(() => gold.MinusGold(30)));
 
         Assert.Equal(120, Saved());
         Assert.Single(Floating(gold, "-30"));
