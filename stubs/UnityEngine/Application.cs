@@ -240,12 +240,14 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-        // Art comes back as a blank placeholder of the asked type; a prefab this build does not hold is null, as a missing asset.
+        // Art comes back as a blank placeholder of the asked type, or of the type its folder names when the call names none
+        // (UI/Base/Animation/Button is an AnimationClip); a prefab this build does not hold is null, as a missing asset.
         public static Object Load(string path, Type type)
         {
             Object asset;
             if (!s_assets.ContainsKey(path) && Provider != null && (asset = Provider(path)) != null) Add(path, asset);
             if (s_assets.TryGetValue(path, out asset)) return type.IsInstanceOfType(asset) ? asset : null;
+            if (type == typeof(Object) && path.Split('/').Contains("Animation")) type = typeof(AnimationClip);
             if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type.IsAbstract) return null;
             Object placeholder = (Object)Activator.CreateInstance(type, true);
             placeholder.name = Path.GetFileName(path);

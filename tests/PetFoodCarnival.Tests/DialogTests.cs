@@ -236,7 +236,6 @@ public class DialogTests : GameTest
     [Fact]
     public void ButtonEffectBouncesAndClicksUnlessSilenced()
     {
-        Resources.Add("UI/Base/Animation/Button", new AnimationClip { name = "Button" });
         UIButton loud = Button(mUI, "Loud", null, null);
         loud.gameObject.AddComponent<ButtonEffect>();
         UIButton quiet = Button(mUI, "Quiet", null, null);
