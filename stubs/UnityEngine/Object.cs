@@ -170,8 +170,10 @@ namespace UnityEngine
         public void SendMessage(string methodName) { SendMessage(methodName, null); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 
+        // As Unity: an inactive object gets no message (a hidden button can't be clicked).
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
+            if (!activeInHierarchy) return;
             foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
             {
                 Engine.CallMessage(mb, methodName, value);
