@@ -364,12 +364,14 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in type.GetFields(flags))
                 {
-                    if (!f.FieldType.IsValueType && f.FieldType != typeof(string)) f.SetValue(target, MapValue(f.GetValue(target), map));
+                    if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(target, null);
+                    else if (!f.FieldType.IsValueType && f.FieldType != typeof(string)) f.SetValue(target, MapValue(f.GetValue(target), map));
                 }
             }
         }
 
-        // Unity copies a prefab's serialized data: references inside the copied tree point to the copy, lists are new.
+        // Unity copies a prefab's serialized data: references inside the copied tree point to the copy, lists are new; events
+        // and delegates are not serialized, so the copy starts with none.
         private static object MapValue(object value, Dictionary<object, object> map)
         {
             object mapped;
