@@ -72,9 +72,13 @@ public class DecorationTests : GameTest
         Assert.False(Shown(bosk, "Bosk_01"));
         Assert.Equal(2, effects);
 
+        Assert.True(point.GetComponentInChildren<ParticleEmitter>().emit);
+
+        // The stars shine a second and go with the building effect.
         Engine.Run(4f);
         Assert.Empty(Object.FindObjectsOfType<MainThumb>());
         Assert.False(camera.activeSelf);
+        Assert.Equal(0, point.transform.childCount);
     }
 
     [Fact]

@@ -21,60 +21,6 @@ public class EffectTests : GameTest
     }
 
     [Fact]
-    public void TimedStarsStopAndGoWhileBubblesWaitForTheirStop()
-    {
-        Prefab("Particles/bulid_star/bulid_star", typeof(ParticleEmitter));
-        Prefab("Particles/Bubble/Bubble", typeof(ParticleEmitter));
-        GameObject spot = new GameObject("Bosk");
-        spot.layer = 8;
-        // DecorationSetting.AddEffect: a second of stars; P003Machine: bubbles until the juice is poured.
-        ParticleControl stars = ParticleControl.Generate(spot, Vector3.up, "bulid_star");
-        stars.EmitTime = 1f;
-        ParticleControl bubbles = ParticleControl.Generate(spot, Vector3.zero, "Bubble");
-
-        Assert.Same(spot.transform, stars.transform.parent);
-        Assert.Equal(8, stars.gameObject.layer);
-        Engine.Run(0.5f);
-        Assert.True(stars.GetComponent<ParticleEmitter>().emit);
-        Engine.Run(0.7f);
-        Assert.False(stars.GetComponent<ParticleEmitter>().emit);
-        Engine.Run(2.1f);
-        Assert.True(stars == null);
-        Assert.True(bubbles.GetComponent<ParticleEmitter>().emit);
-
-        bubbles.Stop();
-        Assert.False(bubbles.GetComponent<ParticleEmitter>().emit);
-        Engine.Run(2.1f);
-        Assert.True(bubbles == null);
-    }
-
-    [Fact]
-    public void LeavesBurstWhereTheTreeIsTouchedAndGoWhenSpent()
-    {
-        CreateUIRoot();
-        CreateMainCamera();
-        Prefab("Particles/TouchEffect/Hit_Leaves_2", typeof(ParticleSystem));
-        GameObject tree = new GameObject("SC_PL_01");
-        tree.transform.position = new Vector3(2f, 1f, 0f);
-        tree.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
-        ParticleSystem leaves = null;
-        // As MainScene.OnTouchTree on the tree's DragObject.
-        tree.AddComponent<DragObject>().OnTouchBegin += obj =>
-            (leaves = AutoDestructParticleSystem.Generate("Particles/TouchEffect/Hit_Leaves_2", obj.CalcHitPosInWorld())) == null;
-        Engine.Run(2f);   // the town has been up a while
-
-        UICamera.currentTouchID = 0;
-        UICamera.currentTouch = new UICamera.MouseOrTouch { pos = Camera.main.WorldToScreenPoint(new Vector3(2.5f, 1.5f, 0f)) };
-        tree.SendMessage("OnPress", true);
-
-        Near(new Vector3(2.5f, 1.5f, -1f), leaves.transform.position);   // where the touch meets the tree's front
-        Engine.Run(0.6f);
-        Assert.True(leaves != null);
-        Engine.Run(1f);
-        Assert.True(leaves == null);
-    }
-
-    [Fact]
     public void StarPulsesUntilItsIdleIsRemoved()
     {
         GameObject star = new GameObject("Star_1");

@@ -48,16 +48,9 @@ public class MachineTests : GameTest
         return recipe;
     }
 
-    private static Color Tint(GameObject effectParent)
-    {
-        Transform effect = effectParent.transform.GetChild(effectParent.transform.childCount - 1);
-        return effect.GetComponent<ParticleRenderer>().material.GetColor("_TintColor");
-    }
-
     // The juicer as P003Scene finds it ("juicer") with the children it looks up.
     private static P003Machine Juicer(GameObject ui)
     {
-        AddParticles("Bubble", "PourWater");
         GameObject juicer = Child(ui, "juicer");
         Child(juicer, "switch", "juicerButton");
         Child(juicer, "cap");
@@ -67,69 +60,6 @@ public class MachineTests : GameTest
         Child(juicer, "fruit", "fruit001");
         Child(juicer, "ParticlePosition");
         return juicer.AddComponent<P003Machine>();
-    }
-
-    // The hidden glass template under Screen_Bottom and the glass's place, as P003Glass.Generate looks them up.
-    private static P003Glass Glass(GameObject ui)
-    {
-        GameObject template = Child(Child(ui, "Screen_Bottom"), "glassTemplate");
-        Child(template, "liquid", "glass001_01");
-        Child(template, "dress", "dressUp001_01");
-        Child(template, "effectpoint");
-        template.SetActive(false);
-        Child(ui, "glassposition");
-        return P003Glass.Generate(() => { });
-    }
-
-    [Fact]
-    public void JuicerMakesTheFruitsJuiceAndTheGlassServesIt()
-    {
-        GameObject ui = CreateUIRoot();
-        P003Machine juicer = Juicer(ui);
-        P003Glass glass = Glass(ui);
-        int poured = 0;
-        juicer.OnMakeCompleted += () =>
-        {
-            // As P003Scene.OnMakeCompleted.
-            juicer.State = P003MachineState.Pouring;
-            glass.PourWater(juicer.FruitName, () => poured++);
-        };
-
-        juicer.PutFruit(Item(ui, "fruit003"));
-        Engine.Run(1.5f);
-        Click(juicer.SwitchButton.gameObject);
-        Engine.Run(3f);
-        glass.PutDress(Item(ui, "dressUp002_01"));
-        Engine.Run(1f);
-
-        Assert.Equal(1, poured);
-        Assert.Equal("fruit003", juicer.SkeletonAni.skeleton.SkinName);
-        Assert.Equal(1f, glass.Liquid.fillAmount);
-        Assert.Equal("dressUp002_01", glass.Dress.spriteName);
-        Assert.True(Order("dressUp002_01", "glass001_03") == glass.CalcRecipe());
-        // After pouring the juicer is ready for the next fruit.
-        Assert.Equal(P003MachineState.Idle, juicer.State);
-        Assert.Equal("juicerButton", juicer.SwitchSprite.spriteName);
-        Assert.True(juicer.SwitchButton.enabled);
-    }
-
-    [Fact]
-    public void EachFruitGivesTheOrderedSyrupInTheJuicersColour()
-    {
-        GameObject ui = CreateUIRoot();
-        P003Machine juicer = Juicer(ui);
-        P003Glass glass = Glass(ui);
-
-        for (int i = 1; i <= 8; i++)
-        {
-            juicer.FruitName = "fruit00" + i;
-            juicer.State = P003MachineState.Completed;
-            glass.PourWater(juicer.FruitName, null);
-
-            Assert.Equal("glass001_0" + i, glass.Liquid.spriteName);
-            Assert.Equal(Tint(juicer.transform.Find("ParticlePosition").gameObject), Tint(glass.EffectPoint));
-        }
-        Assert.Equal(new Color(43f, 14f, 17f, 255f) / 255f, Tint(glass.EffectPoint));
     }
 
     [Fact]

@@ -26,6 +26,7 @@ public class P003Tests : GameTest
         StallKit.Node("effectpoint", template);
         template.SetActive(false);
         StallKit.Node("glassposition", ui).transform.localPosition = new Vector3(400f, 0f, 0f);
+        StallKit.Trash(ui, 900f, -300f);
         return StallKit.Start<P003Scene>();
     }
 
@@ -99,6 +100,34 @@ public class P003Tests : GameTest
         Assert.False(Glass.IsPutDress);
     }
 
+    private static Color Tint(GameObject effectParent)
+    {
+        Transform effect = effectParent.transform.GetChild(effectParent.transform.childCount - 1);
+        return effect.GetComponent<ParticleRenderer>().material.GetColor("_TintColor");
+    }
+
+    [Fact]
+    public void EachFruitPoursItsSyrupInTheJuicersColour()
+    {
+        Start(false);
+        for (int i = 1; i <= 8; i++)
+        {
+            // The juice is made and poured at once into the placed glass: both bubble in the fruit's colour.
+            StallKit.Drag(GameObject.Find("fruit00" + i), Juicer.PositionSign.transform.position);
+            Engine.Run(1.5f);
+            StallKit.Click(Juicer.SwitchButton.gameObject);
+            Engine.Run(1.1f);
+
+            Assert.Equal("glass001_0" + i, Glass.Liquid.spriteName);
+            Assert.Equal(Tint(Juicer.transform.Find("ParticlePosition").gameObject), Tint(Glass.EffectPoint));
+            if (i == 8) break;
+            Engine.Run(2.5f);
+            StallKit.Drag(Glass.gameObject, StallKit.TrashPoint);
+            Engine.Run(3f);
+        }
+        Assert.Equal(new Color(43f, 14f, 17f, 255f) / 255f, Tint(Glass.EffectPoint));
+    }
+
     [Fact]
     public void OneFruitAtATimeAndTheJuiceWaitsForTheNextGlass()
     {
@@ -114,9 +143,11 @@ public class P003Tests : GameTest
         StallKit.Click(Juicer.SwitchButton.gameObject);
         Engine.Run(3.5f);
 
-        // The first glass holds its juice; the second juice waits in the juicer.
+        // The first glass holds its juice; the second juice waits in the juicer, bubbling.
         Assert.Equal(P003MachineState.Completed, Juicer.State);
         Assert.Equal("glass001_01", Glass.Liquid.spriteName);
+        Transform bubbles = Juicer.transform.Find("ParticlePosition");
+        Assert.True(bubbles.GetComponentInChildren<ParticleEmitter>().emit);
 
         Top("dressUp003");
         StallKit.Serve(Glass.gameObject, guest);
@@ -125,5 +156,6 @@ public class P003Tests : GameTest
         Assert.True(Glass.IsPourWater);
         Assert.Equal("glass001_05", Glass.Liquid.spriteName);
         Assert.Equal(P003MachineState.Idle, Juicer.State);
+        Assert.Equal(0, bubbles.childCount);
     }
 }

@@ -85,6 +85,25 @@ public class TownTests : GameTest
         go.SendMessage("OnPress", false);
     }
 
+    [Fact]
+    public void TouchedTreeBurstsLeavesInItsColourWhereTheTouchMeetsItThatGoWhenSpent()
+    {
+        StartTown();
+        Engine.Run(2f);
+
+        string log = Output(() => Tap(GameObject.Find("Art/Tree/SC_PL_01")));
+
+        ParticleSystem leaves = Object.FindObjectOfType<AutoDestructParticleSystem>().particleSystem;
+        Assert.Equal("Hit_Leaves_2(Clone)", leaves.name);
+        Assert.Equal((Color)new Color32(0x55, 0xD2, 0x15, 0xFF), leaves.startColor);
+        Assert.True((new Vector3(0f, 0f, -0.5f) - leaves.transform.position).magnitude < 1e-3f);   // the tree's front
+        Assert.Contains("Audio/HOME/006", log);
+        Engine.Run(0.6f);
+        Assert.True(leaves != null);
+        Engine.Run(1f);
+        Assert.True(leaves == null);
+    }
+
     private static string[] Stars(string page)
     {
         return Enumerable.Range(1, 3).Select(s => GameObject.Find(page + "/Star_" + s).renderer.material.mainTexture.name.Replace("Scene/Main/Texture/", "")).ToArray();
