@@ -99,7 +99,6 @@ namespace Holoville.HOTween
         Linear,
         EaseOutQuad,
         EaseOutCubic,
-        EaseOutExpo,
         EaseOutBack,
         EaseInOutBack
     }
@@ -132,8 +131,6 @@ namespace Holoville.HOTween
                 case EaseType.EaseOutCubic:
                     t -= 1f;
                     return t * t * t + 1f;
-                case EaseType.EaseOutExpo:
-                    return t >= 1f ? 1f : 1f - (float)Math.Pow(2.0, -10.0 * t);
                 case EaseType.EaseOutBack:
                     t -= 1f;
                     return t * t * ((Back + 1f) * t + Back) + 1f;

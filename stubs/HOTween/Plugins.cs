@@ -37,7 +37,7 @@ namespace Holoville.HOTween.Plugins.Core
                 type == typeof(Quaternion) ? (ABSTweenPlugin)new PlugQuaternion() : null;
             if (plugin == null)
             {
-                Debug.LogWarning("HOTween: " + (target == null ? "null" : target.GetType().Name) + "." + name
+                Debug.Log("HOTween: " + (target == null ? "null" : target.GetType().Name) + "." + name
                     + (type == null ? " does not exist" : " is a " + type.Name + ", which cannot be tweened") + ": skipped");
                 return null;
             }

@@ -160,7 +160,7 @@ public class UICamera : MonoBehaviour
         {
             foreach (UICamera c in FindObjectsOfType<UICamera>())
             {
-                if (c.enabled) return c.camera;
+                if (c.enabled) return c.GetComponent<Camera>();
             }
             return null;
         }

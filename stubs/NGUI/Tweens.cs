@@ -3,35 +3,21 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-    public enum Style { Once, Loop, PingPong }
+    public enum Style { Once, Loop }
 
     public Style style = Style.Once;
     public float duration = 1f;
 
     private float m_factor;
-    private float m_direction = 1f;
 
     private void Update()
     {
-        m_factor += (duration > 0f ? Time.deltaTime / duration : 1f) * m_direction;
+        m_factor += duration > 0f ? Time.deltaTime / duration : 1f;
         if (style == Style.Loop)
         {
             if (m_factor > 1f) m_factor -= Mathf.Floor(m_factor);
         }
-        else if (style == Style.PingPong)
-        {
-            if (m_factor > 1f)
-            {
-                m_factor = 1f - (m_factor - Mathf.Floor(m_factor));
-                m_direction = -m_direction;
-            }
-            else if (m_factor < 0f)
-            {
-                m_factor = -m_factor - Mathf.Floor(-m_factor);
-                m_direction = -m_direction;
-            }
-        }
-        else if (m_factor >= 1f || m_factor < 0f)
+        else if (m_factor >= 1f)
         {
             m_factor = Mathf.Clamp01(m_factor);
             OnUpdate(m_factor);

@@ -19,7 +19,6 @@ namespace UnityEngine
         public static readonly Dictionary<string, Action> Levels = new Dictionary<string, Action>();
 
         public static string loadedLevelName { get; private set; }
-        public static List<string> additiveLevels = new List<string>();
 
         public static string persistentDataPath
         {
@@ -59,7 +58,6 @@ namespace UnityEngine
         public static void LoadLevelAdditive(string name)
         {
             Debug.Log("Application.LoadLevelAdditive: " + name);
-            additiveLevels.Add(name);
             Action build;
             if (Levels.TryGetValue(name, out build)) build();
         }
@@ -80,14 +78,9 @@ namespace UnityEngine
             if (Levels.TryGetValue(name, out build)) build();
         }
 
-        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-
-        public static void Quit() { Debug.Log("Application.Quit"); }
-
         internal static void Reset()
         {
             loadedLevelName = null;
-            additiveLevels.Clear();
             Levels.Clear();
             Resources.Clear();
         }
@@ -115,7 +108,6 @@ namespace UnityEngine
         public static float time { get { return Engine.Time; } }
         public static float deltaTime { get { return Engine.DeltaTime; } }
         public static float realtimeSinceStartup { get { return Engine.Time; } }
-        public static float timeScale = 1f;
     }
 
     public static class Screen
@@ -124,7 +116,7 @@ namespace UnityEngine
         public static int height = 1536;
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public static class Input
     {
@@ -137,7 +129,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
     }
@@ -264,7 +255,6 @@ namespace UnityEngine
         // A real GET through HttpClient, so that the machine's proxy setting decides where it goes.
         public WWW(string url)
         {
-            this.url = url;
             m_task = Task.Run(async () =>
             {
                 using (HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) })
@@ -276,7 +266,6 @@ namespace UnityEngine
             });
         }
 
-        public string url { get; private set; }
         public bool isDone { get { return m_task.IsCompleted; } }
         public string error { get { return !m_task.IsCompleted ? null : m_task.IsFaulted ? m_task.Exception.GetBaseException().Message : null; } }
         public string text { get { return m_task.IsCompleted && !m_task.IsFaulted ? m_task.Result : string.Empty; } }
@@ -284,9 +273,6 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)]
     public class HideInInspector : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class ExecuteInEditMode : Attribute { }

@@ -25,7 +25,6 @@ namespace UnityEngine
         public int renderQueue = 3000;
         public Texture mainTexture;
 
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public void SetColor(string name, Color value) { m_colors[name] = value; }
         public Color GetColor(string name) { Color c; return m_colors.TryGetValue(name, out c) ? c : Color.white; }
     }
@@ -93,9 +92,7 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 1f;
-        public float depth;
 
         public static Camera main
         {
@@ -136,7 +133,7 @@ namespace UnityEngine
         public float length = 1f;
     }
 
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { Logarithmic, Linear }
 
     public class AudioSource : Behaviour
     {
@@ -145,7 +142,6 @@ namespace UnityEngine
         public bool playOnAwake = true;
         public bool mute;
         public float volume = 1f;
-        public float pitch = 1f;
         public float minDistance = 1f;
         public float maxDistance = 500f;
         public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
@@ -157,7 +153,7 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; }
     }
 
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
     public class AnimationClip : Object
     {
@@ -257,8 +253,6 @@ namespace UnityEngine
         public ParticleSystem() { m_startedAt = Time.time; }
 
         public void Play() { m_playing = true; m_startedAt = Time.time; }
-        public void Stop() { m_playing = false; }
-        public bool isPlaying { get { return IsAlive(); } }
         public bool IsAlive() { return m_playing && (loop || Time.time - m_startedAt < duration); }
         public bool IsAlive(bool withChildren) { return IsAlive(); }
     }

@@ -21,7 +21,6 @@ namespace UnityEngine
 
         public static float Time { get; private set; }
         public static float DeltaTime { get; private set; }
-        public static int FrameCount { get; private set; }
 
         /// <summary>Runs the frame loop for the given simulated seconds.</summary>
         public static void Run(float seconds, float step = DefaultStep)
@@ -35,7 +34,6 @@ namespace UnityEngine
         {
             DeltaTime = dt;
             Time += dt;
-            FrameCount++;
             List<MonoBehaviour> behaviours = LiveBehaviours();
             foreach (MonoBehaviour mb in behaviours)
             {
@@ -80,7 +78,6 @@ namespace UnityEngine
             s_pendingLevel = null;
             Time = 0f;
             DeltaTime = 0f;
-            FrameCount = 0;
             Application.Reset();
             Input.KeysUp.Clear();
         }

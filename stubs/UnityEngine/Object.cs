@@ -55,14 +55,6 @@ namespace UnityEngine
             return o;
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object o = Instantiate(original);
-            Transform t = o is GameObject ? ((GameObject)o).transform : (o is Component ? ((Component)o).transform : null);
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return o;
-        }
-
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return Engine.LiveComponents().OfType<T>().ToArray();
@@ -141,11 +133,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
-        public Component GetComponent(string type)
-        {
-            return m_components.FirstOrDefault(c => !c.m_destroyed && c.GetType().Name == type);
-        }
-
         public T[] GetComponents<T>() { return m_components.Where(c => !c.m_destroyed).OfType<T>().ToArray(); }
 
         public T GetComponentInChildren<T>() where T : Component
@@ -167,11 +154,8 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-
         // As Unity: an inactive object gets no message (a hidden button can't be clicked).
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        public void SendMessage(string methodName, object value = null)
         {
             if (!activeInHierarchy) return;
             foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
@@ -202,11 +186,7 @@ namespace UnityEngine
         public Collider collider { get { return GetComponent<Collider>(); } }
         public Animation animation { get { return GetComponent<Animation>(); } }
         public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
     }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Component : Object
     {
@@ -228,8 +208,6 @@ namespace UnityEngine
         public Collider collider { get { return m_gameObject.collider; } }
         public Animation animation { get { return m_gameObject.animation; } }
         public ParticleSystem particleSystem { get { return m_gameObject.particleSystem; } }
-        public Camera camera { get { return m_gameObject.camera; } }
-        public AudioSource audio { get { return m_gameObject.audio; } }
     }
 
     public class Behaviour : Component
@@ -306,7 +284,5 @@ namespace UnityEngine
             foreach (Engine.Invocation i in m_invokes.Where(i => i.Method == methodName)) i.Cancelled = true;
         }
 
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -11,26 +11,18 @@ public class WJScreenFade : MonoBehaviour
 
     public delegate void FadeCallback(WJScreenFade fade);
 
-    private FadeMode m_mode;
     private FadeCallback m_callback;
     private float m_delay;
     private float m_time;
     private float m_elapsed;
     private bool m_fading;
 
-    public Color FadeColor { get; private set; }
     public Texture2D FadeTexture { get; private set; }
-    public float Depth { get; private set; }
-
-    /// <summary>Covered (1) to clear (0).</summary>
-    public float Alpha { get; private set; }
 
     public static WJScreenFade ShowScreenFade(FadeMode mode, Color color, Texture2D texture, float delay, float time, float stay, FadeCallback callback, float depth)
     {
         WJScreenFade fade = new GameObject("WJScreenFade").AddComponent<WJScreenFade>();
-        fade.FadeColor = color;
         fade.FadeTexture = texture;
-        fade.Depth = depth;
         fade.Begin(mode, callback, delay + stay, time);
         return fade;
     }
@@ -48,13 +40,11 @@ public class WJScreenFade : MonoBehaviour
     private void Begin(FadeMode mode, FadeCallback callback, float delay, float time)
     {
         Debug.Log("WJScreenFade: " + mode + (FadeTexture != null ? " " + FadeTexture.name : string.Empty) + " over " + time + "s");
-        m_mode = mode;
         m_callback = callback;
         m_delay = delay;
         m_time = time;
         m_elapsed = 0f;
         m_fading = true;
-        Alpha = mode == FadeMode.FadeIn ? 0f : 1f;
     }
 
     private void Update()
@@ -64,8 +54,6 @@ public class WJScreenFade : MonoBehaviour
             return;
         }
         m_elapsed += Time.deltaTime;
-        float t = m_time <= 0f ? 1f : Mathf.Clamp01((m_elapsed - m_delay) / m_time);
-        Alpha = m_mode == FadeMode.FadeIn ? t : 1f - t;
         if (m_elapsed >= m_delay + m_time)
         {
             m_fading = false;

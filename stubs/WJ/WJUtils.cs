@@ -20,8 +20,6 @@ public static class WJUtils
 
     private static readonly HashSet<string> s_purchased = new HashSet<string>();
 
-    public static bool IapDisabled { get; private set; }
-
     // ---------- scene helpers ----------
 
     public static GameObject FindGameObjectByName(GameObject root, string name)
@@ -110,7 +108,7 @@ public static class WJUtils
         Debug.Log("WJUtils.InAppRestore: nothing to restore");
     }
 
-    public static void SetIapDisabled(bool disabled) { IapDisabled = disabled; }
+    public static void SetIapDisabled(bool disabled) { Debug.Log("WJUtils.SetIapDisabled: " + disabled); }
 
     // ---------- reward video: never ready ----------
 

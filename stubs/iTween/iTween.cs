@@ -4,11 +4,10 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-    /// <summary>Rotates the object's world rotation to the Euler angles over the time, on iTween's default ease
-    /// (easeOutExpo), the shorter way round on each axis.</summary>
+    /// <summary>Rotates the object's world rotation to the Euler angles over the time, the shorter way round on each axis.</summary>
     public static void RotateTo(GameObject target, Vector3 rotation, float time)
     {
-        TweenParms parms = new TweenParms().Prop("rotation", rotation).Ease(EaseType.EaseOutExpo);
+        TweenParms parms = new TweenParms().Prop("rotation", rotation);
         HOTween.To(target.transform, time, parms).m_external = true;
     }
 }
