@@ -53,6 +53,7 @@ public static class WJSound2D
         float until;
         return s_playingUntil.TryGetValue(id, out until) && Engine.Time < until;
     }
+
     public static void PauseEffect(int id) { }
     public static void ResumeEffect(int id) { }
 }

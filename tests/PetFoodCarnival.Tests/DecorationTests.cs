@@ -71,7 +71,6 @@ public class DecorationTests : GameTest
         Assert.True(Shown(bosk, "Bosk_03"));
         Assert.False(Shown(bosk, "Bosk_01"));
         Assert.Equal(2, effects);
-
         Assert.True(point.GetComponentInChildren<ParticleEmitter>().emit);
 
         // The stars shine a second and go with the building effect.
