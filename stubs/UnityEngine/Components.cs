@@ -244,7 +244,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         private float m_startedAt;
-        private bool m_playing = true;
 
         public Color startColor = Color.white;
         public float duration = 1f;
@@ -252,8 +251,8 @@ namespace UnityEngine
 
         public ParticleSystem() { m_startedAt = Time.time; }
 
-        public void Play() { m_playing = true; m_startedAt = Time.time; }
-        public bool IsAlive() { return m_playing && (loop || Time.time - m_startedAt < duration); }
+        public void Play() { m_startedAt = Time.time; }
+        public bool IsAlive() { return loop || Time.time - m_startedAt < duration; }
         public bool IsAlive(bool withChildren) { return IsAlive(); }
     }
 
