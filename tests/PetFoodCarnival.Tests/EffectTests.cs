@@ -3,23 +3,6 @@ using Xunit;
 
 public class EffectTests : GameTest
 {
-    // A prefab under its Resources path; what is added after Resources.Add wakes only in its copies.
-    private static GameObject Prefab(string path, params System.Type[] parts)
-    {
-        GameObject prefab = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-        Resources.Add(path, prefab);
-        foreach (System.Type part in parts)
-        {
-            prefab.AddComponent(part);
-        }
-        return prefab;
-    }
-
-    private static void Near(Vector3 expected, Vector3 actual)
-    {
-        Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);
-    }
-
     [Fact]
     public void StarPulsesUntilItsIdleIsRemoved()
     {
@@ -47,7 +30,7 @@ public class EffectTests : GameTest
     {
         GameObject root = CreateUIRoot();
         CreateMainCamera();
-        GameGuide part = Prefab("UI/Common/Prefabs/GameGuide", typeof(GameGuide)).GetComponent<GameGuide>();
+        GameGuide part = StallKit.Prefab("UI/Common/Prefabs/GameGuide", typeof(GameGuide)).GetComponent<GameGuide>();
         GameObject mask = (part.MaskWidget = NGUITools.AddChild<UIWidget>(part.gameObject)).gameObject;
         part.SpriteTop = NGUITools.AddChild<UISprite>(mask);
         part.SpriteBottom = NGUITools.AddChild<UISprite>(mask);

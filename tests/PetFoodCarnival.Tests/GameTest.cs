@@ -64,4 +64,9 @@ public abstract class GameTest : IDisposable
         }
         return writer.ToString();
     }
+
+    protected static void Near(Vector3 expected, Vector3 actual)
+    {
+        Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + ", got " + actual);
+    }
 }

@@ -96,7 +96,7 @@ public class TownTests : GameTest
         ParticleSystem leaves = Object.FindObjectOfType<AutoDestructParticleSystem>().particleSystem;
         Assert.Equal("Hit_Leaves_2(Clone)", leaves.name);
         Assert.Equal((Color)new Color32(0x55, 0xD2, 0x15, 0xFF), leaves.startColor);
-        Assert.True((new Vector3(0f, 0f, -0.5f) - leaves.transform.position).magnitude < 1e-3f);   // the tree's front
+        Near(new Vector3(0f, 0f, -0.5f), leaves.transform.position);   // the tree's front
         Assert.Contains("Audio/HOME/006", log);
         Engine.Run(0.6f);
         Assert.True(leaves != null);
