@@ -283,6 +283,5 @@ namespace UnityEngine
         {
             foreach (Engine.Invocation i in m_invokes.Where(i => i.Method == methodName)) i.Cancelled = true;
         }
-
     }
 }

@@ -105,7 +105,6 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint(p); }
         public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint(p); }
 
-
         public void LookAt(Vector3 worldPosition)
         {
             Vector3 dir = worldPosition - position;
