@@ -198,6 +198,15 @@ public class DialogTests : GameTest
         Tap(host.Mask.gameObject);
         Engine.Run(2f);
         Assert.False(host.gameObject.activeSelf);
+
+        host.Show(true, 6f, "Welcome!", "general:016", null);
+        Engine.Run(1.5f);
+        Tap(host.Mask.gameObject);
+        Engine.Run(0.1f);
+        host.Show(false, 6f, "Welcome!", "general:016", null);   // the next talk while the closed one's mask still fades
+        Engine.Run(2f);
+        Assert.True(host.gameObject.activeSelf);
+        Near(Vector3.zero, host.transform.localPosition);
     }
 
     [Fact]

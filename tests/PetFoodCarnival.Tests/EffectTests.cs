@@ -60,5 +60,28 @@ public class EffectTests : GameTest
         guide.Remove();   // PBase.OnNotifyGuideEnd
         Engine.Run(0.4f);
         Assert.True(guide == null);
+
+        // Removed while its mask still moves: the hand starts no move.
+        guide = GameGuide.Generate();
+        guide.LaunchGuideMove(bread, Vector3.zero, mouth, Vector3.zero, 0.8f, false);
+        Engine.Run(0.4f);
+        Vector3 hand = guide.SpriteHand.transform.position;
+        guide.Remove();
+        Engine.Run(0.25f);
+        Near(hand, guide.SpriteHand.transform.position);
+        Engine.Run(0.2f);
+
+        // The next step soon after: only the waiting shows, no hand.
+        guide = GameGuide.Generate();
+        guide.LaunchGuideMove(bread, Vector3.zero, mouth, Vector3.zero, 0.8f, false);
+        Engine.Run(0.1f);
+        guide.LaunchGuideWaiting();
+        float alpha = 0f;
+        for (int i = 0; i < 60; i++)
+        {
+            Engine.Step();
+            alpha = Mathf.Max(alpha, guide.SpriteHand.alpha);
+        }
+        Assert.True(alpha < 0.05f);
     }
 }

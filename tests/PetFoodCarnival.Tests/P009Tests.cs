@@ -124,5 +124,23 @@ public class P009Tests : GameTest
         Assert.False(dish);
         Assert.Equal(0, Dish.transform.Find("container").childCount);
         Assert.False(SeasoningsTouchable());
+        SweetStall.Drag("cakemove/01", Dish, 0f);   // the dish trashed before its cream: a cake still goes on once
+        Assert.Equal(1, Dish.transform.Find("container").childCount);
+    }
+
+    [Fact]
+    public void AnotherCakeOrFruitPutOnTheDishTakesThePlaceOfTheFirst()
+    {
+        Open(guide: false);
+        Guest guest = StallKit.ReadyGuest();
+        string[] order = StallKit.Order(guest);   // with seed 7: a fruit
+        char cake = order[0].Last(), fruit = order[2].Last();
+
+        SweetStall.Drag("cakemove/0" + (cake == '1' ? '2' : '1'), Dish, 0.5f);
+        Make(cake, order[1].Last(), fruit == '1' ? '2' : '1');
+        SweetStall.Drag("seasoning_move/0" + fruit, Dish, 1f);
+        StallKit.Serve(Dish, guest);
+
+        Assert.Equal(PlayerState.Eat, guest.CurrentState);
     }
 }

@@ -65,6 +65,7 @@ public class PathTests : GameTest
         Assert.Contains(new Vector3(42.5f, 0f, 42.5f), free);
         Assert.Empty(path.FindPath(new Vector3(40f, 0f, 40f), new Vector3(2f, 0f, 2f)));
         Assert.Empty(path.FindPath(new Vector3(40f, 0f, 40f), new Vector3(41f, 0f, 41f)));
+        Assert.Empty(path.FindPath(new Vector3(40f, 0f, 40f), new Vector3(52f, 0f, 42f)));   // off the map, not in the next row
     }
 
     private class Probe : Stage
@@ -107,6 +108,11 @@ public class PathTests : GameTest
 
         performer.SetNextStage("None");
         Assert.Equal("exit Jump", log[log.Count - 1]);
+        Assert.Equal("None", performer.GetCurStage());
+
+        performer.SetNextStage("Idle");
+        performer.Clear();   // the stages dropped before the next frame takes the queued one
+        frames(1);
         Assert.Equal("None", performer.GetCurStage());
     }
 }

@@ -79,6 +79,8 @@ public class RecipeTests : GameTest
 
         // Guest.EatFood: mRecipe == recipe.
         Assert.True(Order() == dish);
+        Assert.False(null == dish);   // a guest whose order has gone (Guest.HideRecipeTips)
+        Assert.True(dish != null);
     }
 
     [Fact]

@@ -14,12 +14,15 @@ public class Recipe
     // 针对于  t1 == t2 的重载
     public override bool Equals(object obj)
     {
-        return base.Equals(obj);
+        return this == obj as Recipe;
     }
     // 与 Equals 配套加入此函数消除 Warning 不加入会导致 HashMap 不走上述函数
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        int hash = 0;
+        foreach (KeyValuePair<string, int> value in mRecipe)
+            hash += value.Key.GetHashCode() ^ value.Value;
+        return hash;
     }
 
     /// <summary>
@@ -66,6 +69,8 @@ public class Recipe
     /// <returns></returns>
     public static bool operator ==(Recipe r1,Recipe r2)
     {
+        if (object.ReferenceEquals(r1, null) || object.ReferenceEquals(r2, null))
+            return object.ReferenceEquals(r1, r2);
         bool result = true;
         if (r1.Values.Count == r2.Values.Count)
         {

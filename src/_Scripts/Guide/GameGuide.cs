@@ -84,6 +84,7 @@ public class GameGuide : MonoBehaviour
         HOTween.Kill(Waiting);
         HOTween.Kill(SpriteHand);
         HOTween.Kill(MaskWidget);
+        HOTween.Kill(MaskWidget.transform);
         
         TweenParms p1 = new TweenParms();
         p1.Prop("alpha", 0.01f);
@@ -150,6 +151,7 @@ public class GameGuide : MonoBehaviour
         mClickHintSeq = null;
         HOTween.Kill(SpriteHand);
         HOTween.Kill(MaskWidget);
+        HOTween.Kill(MaskWidget.transform);
 
         TweenParms p1 = new TweenParms();
         p1.Prop("alpha", 0.01f);

@@ -399,6 +399,10 @@ public class PathFinding : MonoBehaviour
         // 当前区域寻找终点
         DiffusePath(startPoint.With, startPoint.Height);
         
+        if (endPoint.With < 0 || endPoint.With >= TileWith ||
+           endPoint.Height < 0 || endPoint.Height >= TileHeight)
+            return results;
+
         // 找到一条长路线
         Tile target = mTiles[CalcIndex(endPoint.With, endPoint.Height)];
         while( target.Parent != null )

@@ -37,7 +37,7 @@ public class TuhaoDialog : MonoBehaviour
 		Common.PlaySoundEffect(soundId);
 
 		HOTween.Kill(this.gameObject.transform);
-		HOTween.Kill(Mask.alpha);
+		HOTween.Kill(Mask);
 		// 弹出效果
 		if(!mIsShowed)
 		{
@@ -83,7 +83,7 @@ public class TuhaoDialog : MonoBehaviour
 		Common.StopSoundEffect(mLastSound);
 
 		HOTween.Kill(this.gameObject.transform);
-		HOTween.Kill(Mask.alpha);
+		HOTween.Kill(Mask);
 		mIsShowed = false;
 		{
 			TweenParms parms = new TweenParms();

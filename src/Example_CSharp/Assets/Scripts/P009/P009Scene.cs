@@ -225,6 +225,7 @@ public class P009Scene : PBase
         //limit=100
         if (isCanMoveCake&&dragitem.IsTriggerPointsInCircularRegionByScreenCoord(mDish.gameObject, 100))
         {
+            mRecipe.Remove("cake00" + CakeID);
             CakeID = int.Parse(dragitem.name.ToString());
             preCake = currCake;
             allCake.Add(currCake);
@@ -379,6 +380,7 @@ public class P009Scene : PBase
         DragItem dragitem = obj as DragItem;
         if (dragitem.IsTriggerPointsInCircularRegionByScreenCoord(mDish.gameObject, 150))
         {
+            mRecipe.Remove("seasoning_placed_00" + SeasonID.ToString());
             SeasonID = int.Parse(dragitem.name.ToString());
             if (SeasonID <= 3)
             {
@@ -710,6 +712,7 @@ public class P009Scene : PBase
                 }
                 for (int i = 1; i <= 4; i++)
                 {
+                    mCake[i - 1].OnMoving -= MoveCakeToDish;
                     mCake[i - 1].OnMoving += MoveCakeToDish;
                 }
                 isRegBottleAction = false;

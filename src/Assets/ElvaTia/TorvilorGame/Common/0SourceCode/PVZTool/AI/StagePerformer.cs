@@ -57,6 +57,7 @@ public class StagePerformer
 	public void Clear()
 	{
 		mCurStage = null;
+		mNextStage = "None";
 		mStages.Clear();
 	}
 	
