@@ -133,7 +133,7 @@ public class Gold : MonoBehaviour
 		parms.Delay(delay);
 		parms.OnComplete(delegate()
 		{
-			if (delay >= 0.01f)
+			if (delay > 0.01f)
 			{
 				SetGold(GetGold() + count);
 			}

@@ -224,7 +224,7 @@ public class P002Scene: PBase {
 			mRecipe.Add("bread001", 1);
 			SetBreadState(P002BreadState.Putbread);
 			breadForDish.gameObject.transform.FindChild("bread001").GetComponent<UISprite>().depth = 2;
-			breadForDish.gameObject.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+			breadForDish.gameObject.transform.localRotation = Quaternion.identity;
 			
 			LaunchGuideMove(GameObject.Find("hotdog001"), new Vector3(0.1f, -0.1f, 0f), hotDogTemplate, Vector3.zero, new Vector3(0f, 0f, 0f), 1f, false);
 			Common.PlaySoundEffect("general:put");

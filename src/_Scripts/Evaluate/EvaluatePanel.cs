@@ -238,7 +238,7 @@ public class EvaluatePanel : MonoBehaviour
 
                     parms.OnComplete(delegate()
                     {
-                        Destroy(expCopy);
+                        Destroy(expCopy.gameObject);
                     });
                     HOTween.To(expCopy.transform, 0.3f, parms);
                 });

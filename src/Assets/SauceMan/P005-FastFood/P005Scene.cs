@@ -336,6 +336,10 @@ public class P005Scene : PBase {
                         drumCountLable.text = "X" + machineDrumStickCount.ToString();
                         DrumStickInMachine.Add(tmpDrumStickFood);
 
+                        clip01.GetComponent<DragItem>().OnMoving -= MoveFoodToDish;
+                        clip01.GetComponent<DragItem>().OnMoving -= RepeatMoveDrumStickToDish;
+                        clip01.GetComponent<DragItem>().OnTouchBegin -= StartClick01Clip;
+                        clip01.GetComponent<DragItem>().OnGoBack -= Click01GoBack;
                         clip01.GetComponent<DragItem>().OnMoving += MoveFoodToDish;
                         clip01.GetComponent<DragItem>().OnMoving += RepeatMoveDrumStickToDish;
                         clip01.GetComponent<DragItem>().OnTouchBegin += StartClick01Clip;
@@ -367,6 +371,10 @@ public class P005Scene : PBase {
                         chickenCountLable.text ="X"+ machineChickenWingCount.ToString();
                         ChickenWingInMachine.Add(tmpChickenWingFood);
 
+                        clip02.GetComponent<DragItem>().OnMoving -= MoveFoodToDish;
+                        clip02.GetComponent<DragItem>().OnMoving -= RepeatMoveChickenWingToDish;
+                        clip02.GetComponent<DragItem>().OnTouchBegin -= StartClick02Clip;
+                        clip02.GetComponent<DragItem>().OnGoBack -= Click02GoBack;
                         clip02.GetComponent<DragItem>().OnMoving += MoveFoodToDish;
                         clip02.GetComponent<DragItem>().OnMoving += RepeatMoveChickenWingToDish;
                         clip02.GetComponent<DragItem>().OnTouchBegin += StartClick02Clip;

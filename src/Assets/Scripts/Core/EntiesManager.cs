@@ -61,6 +61,7 @@ public class EntiesManager
             if (mPlayers[i].GetType() == typeof(T) && !mPlayers[i].gameObject.activeSelf)
             {
                 p = mPlayers[i] as T;
+                p.Pbase = pbase;
                 p.StayTime = Common.IsChristmasDay() ?
                     AnimalChirstmasTemplate.Tem( p.Type.ToString() ).StayTime :
                     AnimalTemplate.Tem( p.Type.ToString() ).StayTime;

@@ -186,7 +186,7 @@ public class P003Machine : MonoBehaviour
 					MonoBehaviour.Destroy(newSprite.gameObject);
 					
 					tp = new TweenParms();
-					tp.Prop("localRotation", Vector3.one);
+					tp.Prop("localRotation", Vector3.zero);
 					tp.Ease(EaseType.EaseInOutBack);
 					tp.OnComplete(delegate()
 					{

@@ -1033,6 +1033,10 @@ public class P004Scene : PBase
 
         scoop[popID - 1].SetActive(true);
         scoop[popID - 1].GetComponent<DragItem>().enabled = true;
+        scoop[popID - 1].GetComponent<DragObject>().OnMoving -= OnPutPopCornToBucket;
+        scoop[popID - 1].GetComponent<DragObject>().OnMoving -= StartTouchScoop;
+        scoop[popID - 1].GetComponent<DragObject>().OnGoBack -= ScoopGoBack;
+        scoop[popID - 1].GetComponent<DragObject>().OnTouchBegin -= StartClickScoop;
         scoop[popID - 1].GetComponent<DragObject>().OnMoving += OnPutPopCornToBucket;
         scoop[popID - 1].GetComponent<DragObject>().OnMoving += StartTouchScoop;
 

@@ -19,6 +19,7 @@ public class FingerVerticalPromptObject : FingerPromptObject {
 		RefreshPrompt(promptTarget);
 		
 		StopAllTweener();
+		mPromptIcon.transform.localScale = Vector3.one * scale;
 		
 		//透明动作
 		Sequence _spriteColorSequence = new Sequence ();

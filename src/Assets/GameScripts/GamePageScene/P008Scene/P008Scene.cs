@@ -296,6 +296,7 @@ public class P008Scene : PBase
             preMould = currMould;
             GameObject currSprite = CloneAndRestoreDragItem(item);
             PutInDish(currSprite);
+            obj.OnGoBack -= OnMouldGoBack;
             obj.OnGoBack += OnMouldGoBack;
             currMould = currSprite;
 
@@ -351,6 +352,7 @@ public class P008Scene : PBase
                             mPan.OnMoving += new DragObject.EventMoving(MoveChocolateToDish);
                             isRegMoveChocolateToDish = true;
                         }
+                        obj.OnGoBack -= new DragObject.EventGoBack(OnChocolateGoBack);
                         obj.OnGoBack += new DragObject.EventGoBack(OnChocolateGoBack);
                         mPan.enabled = true;
                     });
@@ -372,6 +374,7 @@ public class P008Scene : PBase
                             mPan.OnMoving += new DragObject.EventMoving(MoveChocolateToDish);
                             isRegMoveChocolateToDish = true;
                         }
+                        obj.OnGoBack -= new DragObject.EventGoBack(OnChocolateGoBack);
                         obj.OnGoBack += new DragObject.EventGoBack(OnChocolateGoBack);
 
                         this.LaunchGuideMove(mMould[0].gameObject,

@@ -168,6 +168,7 @@ public class FingerPromptObject : PromptObject
 	
 	public override void ShowPrompt(GameObject promptTarget,float scale)
 	{
+		mPromptIcon.transform.localScale = Vector3.one * scale;
 		ShowPrompt(promptTarget,Vector3.zero);
 	}
 	
