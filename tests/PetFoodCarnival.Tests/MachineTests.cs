@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 15: the stall machines build their part of the dish, as their scenes join them.</summary>
+/// <summary>The stall machines build their part of the dish, as their scenes join them.</summary>
 public class MachineTests : GameTest
 {
     // A particle prefab where ParticleControl.Generate loads it: "Particles/<name>/<name>" with its emitter and renderer.

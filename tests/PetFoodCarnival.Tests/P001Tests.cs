@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 21: the burger stall's order and the burger its handlers build. Its scene and the player's moves are
+/// <summary>The burger stall's order and the burger its handlers build. Its scene and the player's moves are
 /// shared with RoundTests, whose rounds run in this stall.</summary>
 public class P001Tests : GameTest
 {

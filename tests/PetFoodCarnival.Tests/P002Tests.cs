@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static P001Tests;
 
-/// <summary>Job 22: the hot dog stall's order and the hot dog its handlers build.</summary>
+/// <summary>The hot dog stall's order and the hot dog its handlers build.</summary>
 public class P002Tests : GameTest
 {
     /// <summary>The P002 scene's counter: three buns (each with its bread001 sprite), two sausages, the grill (the scene's

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 23: the juice stall. The order a guest shows and the glass the player makes must match.</summary>
+/// <summary>The juice stall. The order a guest shows and the glass the player makes must match.</summary>
 public class P003Tests : GameTest
 {
     private static P003Scene Start(bool newbie)

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 24: the popcorn stall. The order a guest shows and the bucket the player fills must match.</summary>
+/// <summary>The popcorn stall. The order a guest shows and the bucket the player fills must match.</summary>
 public class P004Tests : GameTest
 {
     private static GameObject Item(string name, GameObject parent, float x, float y, bool drag = true)

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 25: the fried chicken stall. The order a guest shows and the dish the player fills must match.</summary>
+/// <summary>The fried chicken stall. The order a guest shows and the dish the player fills must match.</summary>
 public class P005Tests : GameTest
 {
     private static GameObject Item(string name, GameObject parent, string sprite, float x, float y)

@@ -28,7 +28,7 @@ public abstract class CounterTest : GameTest
     }
 }
 
-/// <summary>Job 26: the ice cream stall, P006Scene.</summary>
+/// <summary>The ice cream stall, P006Scene.</summary>
 public class P006Tests : CounterTest
 {
     private P006Scene Open(bool guide)

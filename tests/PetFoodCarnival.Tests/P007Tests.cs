@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 27: the BBQ stall, P007Scene.</summary>
+/// <summary>The BBQ stall, P007Scene.</summary>
 public class P007Tests : CounterTest
 {
     private P007Scene Open(bool guide)

@@ -31,7 +31,7 @@ public static class SweetStall
     }
 }
 
-/// <summary>Job 28: the chocolate stall, P008Scene: a mould in the dish, chocolate melted in the pan and poured, a seasoning.</summary>
+/// <summary>The chocolate stall, P008Scene: a mould in the dish, chocolate melted in the pan and poured, a seasoning.</summary>
 public class P008Tests : GameTest
 {
     private static P008Scene Open(bool guide)

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 29: the cake stall, P009Scene: a cake on the dish, a cream piped on it, a fruit or a topping (SweetStall in P008Tests.cs).</summary>
+/// <summary>The cake stall, P009Scene: a cake on the dish, a cream piped on it, a fruit or a topping (SweetStall in P008Tests.cs).</summary>
 public class P009Tests : GameTest
 {
     private static P009Scene Open(bool guide)

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static P001Tests;
 
-/// <summary>Job 20: a stall round (PBase with Guest, GuestQueue, RecipeTips, GuestCountInfo, EvaluatePanel), played in
+/// <summary>A stall round (PBase with Guest, GuestQueue, RecipeTips, GuestCountInfo, EvaluatePanel), played in
 /// the burger stall as P001Tests builds it.</summary>
 public class RoundTests : GameTest
 {

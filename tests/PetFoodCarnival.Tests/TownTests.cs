@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 19: the town (MainScene).</summary>
+/// <summary>The town (MainScene).</summary>
 public class TownTests : GameTest
 {
     private static readonly string[] Houses = { "P001", "P002", "P003", "P004", "P005", "P006", "P007", "P008", "P009", "Store", "Door" };
