@@ -262,17 +262,17 @@ public class P004Scene : PBase
         recipe = new Recipe(); //创建一个配方
         content = new GameObject();//创建要显示的配方内容
 
-        int r1 = UnityEngine.Random.Range(1, 4);
-        int r2 = UnityEngine.Random.Range(1, 6);
+        int bucketSize = UnityEngine.Random.Range(1, 4);
+        int popcornKind = UnityEngine.Random.Range(1, 6);
         if (IsNewbieGuiding())
         {
-            r1 = 1;
-            r2 = 1;
+            bucketSize = 1;
+            popcornKind = 1;
         }
 
         UISprite spt;
 
-        switch (r1)
+        switch (bucketSize)
         {
             case 1:
                 recipe.Add(str_Recipe[0], 1);//配方中加入小桶
@@ -281,7 +281,7 @@ public class P004Scene : PBase
                     spt.MakePixelPerfect();
                     spt.gameObject.transform.localPosition = new Vector3(0, 30f, 0);
                 }
-                switch (r2)
+                switch (popcornKind)
                 {
                     case 1:
                         recipe.Add(str_Recipe[3], 1);//配方中加入一颗爆米花
@@ -334,7 +334,7 @@ public class P004Scene : PBase
                     spt.MakePixelPerfect();
                     spt.gameObject.transform.localPosition = new Vector3(0, 30f, 0);
                 }
-                switch (r2)
+                switch (popcornKind)
                 {
                     case 1:
                         recipe.Add(str_Recipe[3], 1);//配方中加入爆米花，显示两颗
@@ -413,7 +413,7 @@ public class P004Scene : PBase
                     spt.MakePixelPerfect();
                     spt.gameObject.transform.localPosition = new Vector3(0, 30f, 0);
                 }
-                switch (r2)
+                switch (popcornKind)
                 {
                     case 1:
                         recipe.Add(str_Recipe[3], 1);//配方中加入爆米花，显示三颗
@@ -756,7 +756,7 @@ public class P004Scene : PBase
 
         for (int i = 2; i <= 7; ++i)
         {
-            mCornBottlesScoop[id - 1].GetComponent<DragItem>().TriggerPoints[i].GetComponent<UISprite>().alpha = 1f;
+            mCornBottlesScoop[id - 1].TriggerPoints[i].GetComponent<UISprite>().alpha = 1f;
             mCornBottlesScoop[id - 1].GetComponent<UISprite>().depth = 1;
         }
 
@@ -927,11 +927,11 @@ public class P004Scene : PBase
     /// <summary>
     /// 把勺子移到爆米花机上倒入玉米，并在机器上显示对应类型的图片
     /// </summary>
-    /// <param name="bottle">所要放到爆米花机上的勺子</param>
+    /// <param name="bottleScoop">所要放到爆米花机上的勺子</param>
     /// <param name="name">爆米花类型的图显示图片类型</param>
     /// <param name="popid">爆米花类型和ID的对应</param>
     /// <param name="oncompleted">动画的回调函数</param>
-    protected void AddCornToMachine(GameObject bottle, string name, int popid, TweenDelegate.TweenCallback oncompleted)
+    protected void AddCornToMachine(GameObject bottleScoop, string name, int popid, TweenDelegate.TweenCallback oncompleted)
     {
         GameObject machineParent = WJUtils.FindGameObjectByName(Machine, "container");//取得该爆米花机的父物体
         //先放到容器中心
@@ -946,7 +946,7 @@ public class P004Scene : PBase
         {   
             Common.PlaySoundEffect("P004:002");
             mCornBottlesScoop[popid - 1].GetComponent<UISprite>().depth = 1;
-            iTween.RotateTo(bottle, new Vector3(0, 0, 20f), 1.2f);
+            iTween.RotateTo(bottleScoop, new Vector3(0, 0, 20f), 1.2f);
             ParticleControl pc = ParticleControl.Generate(WJUtils.FindGameObjectByNameInAllChildren(GameObject.Find("machine"), "container"), new Vector3(0,0,0), "popcorn00" + this.popID);
             pc.EmitTime = 1.5f;
             pc.gameObject.AddComponent<RenderQueueAdjust>().RenderQueue = this.renderQue;
@@ -964,7 +964,7 @@ public class P004Scene : PBase
             }
         });
 
-        HOTween.To(bottle.transform, 0.6f, parms);
+        HOTween.To(bottleScoop.transform, 0.6f, parms);
     }
 
     /// <summary>
@@ -977,7 +977,7 @@ public class P004Scene : PBase
         for (int i = 2; i <= 7; ++i)
         {
             yield return new WaitForSeconds(0.3f);
-            this.mCornBottlesScoop[popID - 1].GetComponent<DragItem>().TriggerPoints[i].GetComponent<UISprite>().alpha = 0.01f;
+            this.mCornBottlesScoop[popID - 1].TriggerPoints[i].GetComponent<UISprite>().alpha = 0.01f;
         }
     }
 
@@ -1098,7 +1098,7 @@ public class P004Scene : PBase
     private void UpDownPan()
     {
         TweenParms parms = new TweenParms();
-        parms.Prop("position", pan02.transform.position + new Vector3(0, 0, 0));
+        parms.Prop("position", pan02.transform.position);
         parms.Ease(EaseType.EaseInOutBack);
         parms.OnComplete(delegate
         {
@@ -1391,18 +1391,18 @@ public class P004Scene : PBase
     /// </summary>
     protected void CreateBucketByTemplate()
     {
-        GameObject tableCloth = WJUtils.FindGameObjectByNameInAllChildren(GameObject.Find("Screen_Bottom"), "bucketPos");
-        this.mDragBucket = (GameObject.Instantiate(tableCloth) as GameObject).GetComponent<DragObject>();
+        GameObject template = WJUtils.FindGameObjectByNameInAllChildren(GameObject.Find("Screen_Bottom"), "bucketPos");
+        this.mDragBucket = (GameObject.Instantiate(template) as GameObject).GetComponent<DragObject>();
         this.mDragBucket.OnMoving += OnBucketsMoving;
-        this.mDragBucket.transform.parent = tableCloth.transform.parent;
+        this.mDragBucket.transform.parent = template.transform.parent;
         this.mDragBucket.transform.localScale = Vector3.one * 0.1f;//Vector3.zero时会导致报错
-        this.mDragBucket.transform.localRotation = tableCloth.transform.localRotation;
-        this.mDragBucket.transform.localPosition = tableCloth.transform.localPosition;
+        this.mDragBucket.transform.localRotation = template.transform.localRotation;
+        this.mDragBucket.transform.localPosition = template.transform.localPosition;
 
         this.mDragBucket.gameObject.SetActive(true);//为了添加脚本
         this.mDragBucket.enabled = false;
         TweenParms parms = new TweenParms();
-        parms.Prop("localScale", tableCloth.transform.localScale);
+        parms.Prop("localScale", template.transform.localScale);
         parms.OnComplete(delegate
         {
             this.mDragBucket.enabled = true;

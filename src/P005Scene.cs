@@ -339,11 +339,11 @@ public class P005Scene : PBase {
                         clip01.GetComponent<DragItem>().OnMoving -= MoveFoodToDish;
                         clip01.GetComponent<DragItem>().OnMoving -= RepeatMoveDrumStickToDish;
                         clip01.GetComponent<DragItem>().OnTouchBegin -= StartClick01Clip;
-                        clip01.GetComponent<DragItem>().OnGoBack -= Click01GoBack;
+                        clip01.GetComponent<DragItem>().OnGoBack -= Clip01GoBack;
                         clip01.GetComponent<DragItem>().OnMoving += MoveFoodToDish;
                         clip01.GetComponent<DragItem>().OnMoving += RepeatMoveDrumStickToDish;
                         clip01.GetComponent<DragItem>().OnTouchBegin += StartClick01Clip;
-                        clip01.GetComponent<DragItem>().OnGoBack += Click01GoBack;
+                        clip01.GetComponent<DragItem>().OnGoBack += Clip01GoBack;
 
                         DrumStickIDMap.Add(allDrumStickCount,tmpDrumStickFood);
                         isPutDrumStickToDish = false;
@@ -374,11 +374,11 @@ public class P005Scene : PBase {
                         clip02.GetComponent<DragItem>().OnMoving -= MoveFoodToDish;
                         clip02.GetComponent<DragItem>().OnMoving -= RepeatMoveChickenWingToDish;
                         clip02.GetComponent<DragItem>().OnTouchBegin -= StartClick02Clip;
-                        clip02.GetComponent<DragItem>().OnGoBack -= Click02GoBack;
+                        clip02.GetComponent<DragItem>().OnGoBack -= Clip02GoBack;
                         clip02.GetComponent<DragItem>().OnMoving += MoveFoodToDish;
                         clip02.GetComponent<DragItem>().OnMoving += RepeatMoveChickenWingToDish;
                         clip02.GetComponent<DragItem>().OnTouchBegin += StartClick02Clip;
-                        clip02.GetComponent<DragItem>().OnGoBack += Click02GoBack;
+                        clip02.GetComponent<DragItem>().OnGoBack += Clip02GoBack;
 
                         ChickenWingIDMap.Add(allChickenWingCount, tmpChickenWingFood);
                         isPutChickenWingToDish = false;
@@ -611,7 +611,7 @@ public class P005Scene : PBase {
             return false;
         }
         DrumStickInMachine[drumStickID-1].SetActive(false);
-        if ((machineDrumStickCount == 1))
+        if (machineDrumStickCount == 1)
         {
             bubble01.SetActive(false);
         }
@@ -640,7 +640,7 @@ public class P005Scene : PBase {
         return false;
     }
 
-    protected bool Click01GoBack(DragObject obj)
+    protected bool Clip01GoBack(DragObject obj)
     {
         if (machineDrumStickCount <= 0)
         {
@@ -660,7 +660,7 @@ public class P005Scene : PBase {
         return false;
     }
 
-    protected bool Click02GoBack(DragObject obj)
+    protected bool Clip02GoBack(DragObject obj)
     {
         if (machineChickenWingCount <= 0)
         {
