@@ -34,26 +34,26 @@ public class FingerPromptObject : PromptObject
 		StopAllTweener();
 		
 		//透明动作
-		Sequence _spriteColorSequence = new Sequence ();
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.5f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,0.0f))));
-		_spriteColorSequence.loops = -1;
-		mPromptColorTweenComponent = _spriteColorSequence;
+		Sequence sequence = new Sequence ();
+		sequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
+		sequence.Append (HOTween.To (mPromptIcon, 0.5f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
+		sequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,0.0f))));
+		sequence.loops = -1;
+		mPromptColorTweenComponent = sequence;
 		mPromptColorTweenComponent.PlayForward ();
 		
 		
-		Vector3 targetPosition,offsetTemp = new Vector3(150,0,0);
+		Vector3 targetPosition,moveOffset = new Vector3(150,0,0);
 		targetPosition = mPromptIcon.transform.localPosition + offset;
 		//设置位置
 		mPromptIcon.transform.localPosition = targetPosition;
 		
-		_spriteColorSequence = new Sequence();
-		_spriteColorSequence.Append(HOTween.To(mPromptIcon.transform,0.3f,new TweenParms().Prop("localPosition", targetPosition)));
-		_spriteColorSequence.Append(HOTween.To(mPromptIcon.transform,0.8f,new TweenParms().Prop("localPosition", targetPosition + offsetTemp)));
-		_spriteColorSequence.loops =-1;
+		sequence = new Sequence();
+		sequence.Append(HOTween.To(mPromptIcon.transform,0.3f,new TweenParms().Prop("localPosition", targetPosition)));
+		sequence.Append(HOTween.To(mPromptIcon.transform,0.8f,new TweenParms().Prop("localPosition", targetPosition + moveOffset)));
+		sequence.loops =-1;
 		
-		mPromptPosTweenComponent = _spriteColorSequence;
+		mPromptPosTweenComponent = sequence;
 		mPromptPosTweenComponent.PlayForward();
 	}
 	
@@ -78,23 +78,23 @@ public class FingerPromptObject : PromptObject
 		mPromptIcon.transform.localScale = Vector3.one * scale;
 		
 		//设置透明
-		Sequence _spriteColorSequence = new Sequence ();
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1f,1f,1f,1f))));
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.5f, new TweenParms ().Prop ("color",  new Color (1f,1f,1f,1f))));
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1f,1f,1f,0f))));
-		_spriteColorSequence.loops = -1;
-		mPromptColorTweenComponent = _spriteColorSequence;
+		Sequence sequence = new Sequence ();
+		sequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1f,1f,1f,1f))));
+		sequence.Append (HOTween.To (mPromptIcon, 0.5f, new TweenParms ().Prop ("color",  new Color (1f,1f,1f,1f))));
+		sequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1f,1f,1f,0f))));
+		sequence.loops = -1;
+		mPromptColorTweenComponent = sequence;
 		mPromptColorTweenComponent.PlayForward ();
 		
 		//设置位置
 		mPromptIcon.transform.position = begin;
 		
-		_spriteColorSequence = new Sequence();
-		_spriteColorSequence.Append(HOTween.To(mPromptIcon.transform,0.3f,new TweenParms().Prop("position", begin)));
-		_spriteColorSequence.Append(HOTween.To(mPromptIcon.transform,0.8f,new TweenParms().Prop("position",end)));
-		_spriteColorSequence.loops =-1;
+		sequence = new Sequence();
+		sequence.Append(HOTween.To(mPromptIcon.transform,0.3f,new TweenParms().Prop("position", begin)));
+		sequence.Append(HOTween.To(mPromptIcon.transform,0.8f,new TweenParms().Prop("position",end)));
+		sequence.loops =-1;
 		
-		mPromptPosTweenComponent = _spriteColorSequence;
+		mPromptPosTweenComponent = sequence;
 		mPromptPosTweenComponent.PlayForward();
 	}
 	
@@ -111,23 +111,23 @@ public class FingerPromptObject : PromptObject
 		finish +=  offsetEnd;
 		
 		//透明动作
-		Sequence _spriteColorSequence = new Sequence ();
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1f,1f,1f,1f))));
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.5f, new TweenParms ().Prop ("color",  new Color (1f,1f,1f,1f))));
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1f,1f,1f,0f))));
-		_spriteColorSequence.loops = -1;
-		mPromptColorTweenComponent = _spriteColorSequence;
+		Sequence sequence = new Sequence ();
+		sequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1f,1f,1f,1f))));
+		sequence.Append (HOTween.To (mPromptIcon, 0.5f, new TweenParms ().Prop ("color",  new Color (1f,1f,1f,1f))));
+		sequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1f,1f,1f,0f))));
+		sequence.loops = -1;
+		mPromptColorTweenComponent = sequence;
 		mPromptColorTweenComponent.PlayForward ();
 		
 		//设置位置
 		mPromptIcon.transform.position = begin;
 		
-		_spriteColorSequence = new Sequence();
-		_spriteColorSequence.Append(HOTween.To(mPromptIcon.transform,0.3f,new TweenParms().Prop("position", begin)));
-		_spriteColorSequence.Append(HOTween.To(mPromptIcon.transform,0.8f,new TweenParms().Prop("position", finish)));
-		_spriteColorSequence.loops =-1;
+		sequence = new Sequence();
+		sequence.Append(HOTween.To(mPromptIcon.transform,0.3f,new TweenParms().Prop("position", begin)));
+		sequence.Append(HOTween.To(mPromptIcon.transform,0.8f,new TweenParms().Prop("position", finish)));
+		sequence.loops =-1;
 		
-		mPromptPosTweenComponent = _spriteColorSequence;
+		mPromptPosTweenComponent = sequence;
 		mPromptPosTweenComponent.PlayForward();
 	}
 	
@@ -143,12 +143,12 @@ public class FingerPromptObject : PromptObject
 		StopAllTweener();
 		
 		//透明动作
-		Sequence _spriteColorSequence = new Sequence ();
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.5f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,0.0f))));
-		_spriteColorSequence.loops = -1;
-		mPromptColorTweenComponent = _spriteColorSequence;
+		Sequence sequence = new Sequence ();
+		sequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
+		sequence.Append (HOTween.To (mPromptIcon, 0.5f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
+		sequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,0.0f))));
+		sequence.loops = -1;
+		mPromptColorTweenComponent = sequence;
 		mPromptColorTweenComponent.PlayForward ();
 		
 		
@@ -157,12 +157,12 @@ public class FingerPromptObject : PromptObject
 		//设置位置
 		mPromptIcon.transform.localPosition = targetPosition + moveOffset;
 		
-		_spriteColorSequence = new Sequence();
-		_spriteColorSequence.Append(HOTween.To(mPromptIcon.transform,0.3f,new TweenParms().Prop("localPosition", targetPosition + moveOffset)));
-		_spriteColorSequence.Append(HOTween.To(mPromptIcon.transform,0.8f,new TweenParms().Prop("localPosition", targetPosition)));
-		_spriteColorSequence.loops =-1;
+		sequence = new Sequence();
+		sequence.Append(HOTween.To(mPromptIcon.transform,0.3f,new TweenParms().Prop("localPosition", targetPosition + moveOffset)));
+		sequence.Append(HOTween.To(mPromptIcon.transform,0.8f,new TweenParms().Prop("localPosition", targetPosition)));
+		sequence.loops =-1;
 		
-		mPromptPosTweenComponent = _spriteColorSequence;
+		mPromptPosTweenComponent = sequence;
 		mPromptPosTweenComponent.PlayForward();
 	}
 	

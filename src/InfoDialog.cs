@@ -6,7 +6,7 @@ public class InfoDialog : MonoBehaviour
 	static public void ShowDialog()
 	{
 		GameObject ui = GameObject.Find ("UI Root");
-		GameObject go = ui.AddChild(Resources.Load ("UI/Base/Prefabs/InfoDialog") as GameObject);
+		ui.AddChild(Resources.Load ("UI/Base/Prefabs/InfoDialog") as GameObject);
 	}
 
 	void Start()

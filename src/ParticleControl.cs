@@ -29,7 +29,7 @@ public class ParticleControl : MonoBehaviour
 				effectObj.transform.localPosition = offset;
 				effectObj.layer = parent.layer;
 
-				ParticleControl cs = effectObj.GetComponent<ParticleControl> () as ParticleControl;
+				ParticleControl cs = effectObj.GetComponent<ParticleControl> ();
 				if( cs == null )
 				{
 						cs = effectObj.AddComponent<ParticleControl>();

@@ -19,7 +19,7 @@ public class Setting : MonoBehaviour
 	public static void ShowPanel(PausePanel.EventClickButton onclickphoto, EventClickStore onclickstore)
 	{
 		GameObject rootUI = GameObject.Find("UI Root");
-		GameObject setting = (GameObject)NGUITools.AddChild(rootUI, Resources.Load("UI/Common/Prefabs/Setting") as GameObject);
+		GameObject setting = NGUITools.AddChild(rootUI, Resources.Load("UI/Common/Prefabs/Setting") as GameObject);
 
 		Setting settingP = setting.GetComponent<Setting>();
 

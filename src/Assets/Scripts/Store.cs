@@ -58,7 +58,7 @@ public class Store : MonoBehaviour
 	{
 		GameObject rootUI = GameObject.Find("UI Root/Screen_Center");
 
-		GameObject go = (GameObject)NGUITools.AddChild(rootUI, Resources.Load("UI/Common/Prefabs/Store") as GameObject);
+		GameObject go = NGUITools.AddChild(rootUI, Resources.Load("UI/Common/Prefabs/Store") as GameObject);
 		go.name = "Store";
 		Store store = go.GetComponent<Store>();
 		if (store == null)

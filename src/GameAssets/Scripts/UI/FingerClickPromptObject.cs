@@ -30,12 +30,12 @@ public class FingerClickPromptObject : PromptObject {
 		//添加独特增加偏移方法
 		mPromptIcon.gameObject.transform.localPosition += offset;
 		//透明动作
-		Sequence _spriteColorSequence = new Sequence ();
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.5f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,0.0f))));
-		_spriteColorSequence.loops = -1;
-		mPromptColorTweenComponent = _spriteColorSequence;
+		Sequence sequence = new Sequence ();
+		sequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
+		sequence.Append (HOTween.To (mPromptIcon, 0.5f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
+		sequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,0.0f))));
+		sequence.loops = -1;
+		mPromptColorTweenComponent = sequence;
 		mPromptColorTweenComponent.PlayForward ();
 	}
 	

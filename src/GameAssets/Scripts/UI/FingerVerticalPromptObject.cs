@@ -22,12 +22,12 @@ public class FingerVerticalPromptObject : FingerPromptObject {
 		mPromptIcon.transform.localScale = Vector3.one * scale;
 		
 		//透明动作
-		Sequence _spriteColorSequence = new Sequence ();
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.5f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,0.0f))));
-		_spriteColorSequence.loops = -1;
-		mPromptColorTweenComponent = _spriteColorSequence;
+		Sequence sequence = new Sequence ();
+		sequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
+		sequence.Append (HOTween.To (mPromptIcon, 0.5f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
+		sequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,0.0f))));
+		sequence.loops = -1;
+		mPromptColorTweenComponent = sequence;
 		mPromptColorTweenComponent.PlayForward ();
 		
 		
@@ -37,12 +37,12 @@ public class FingerVerticalPromptObject : FingerPromptObject {
 		//设置位置
 		mPromptIcon.transform.localPosition = targetPosition;
 		
-		_spriteColorSequence = new Sequence();
-		_spriteColorSequence.Append(HOTween.To(mPromptIcon.transform,0.3f,new TweenParms().Prop("localPosition", targetPosition)));
-		_spriteColorSequence.Append(HOTween.To(mPromptIcon.transform,0.8f,new TweenParms().Prop("localPosition", targetPosition - offset)));
-		_spriteColorSequence.loops =-1;
+		sequence = new Sequence();
+		sequence.Append(HOTween.To(mPromptIcon.transform,0.3f,new TweenParms().Prop("localPosition", targetPosition)));
+		sequence.Append(HOTween.To(mPromptIcon.transform,0.8f,new TweenParms().Prop("localPosition", targetPosition - offset)));
+		sequence.loops =-1;
 		
-		mPromptPosTweenComponent = _spriteColorSequence;
+		mPromptPosTweenComponent = sequence;
 		mPromptPosTweenComponent.PlayForward();
 	}
 }

@@ -28,9 +28,9 @@ public class FingerVerticalPromptObjectYoYo : FingerPromptObject {
 		StopAllTweener();
 		
 		//透明动作
-		Sequence _spriteColorSequence = new Sequence ();
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
-		mPromptColorTweenComponent = _spriteColorSequence;
+		Sequence sequence = new Sequence ();
+		sequence.Append (HOTween.To (mPromptIcon, 0.3f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
+		mPromptColorTweenComponent = sequence;
 		mPromptColorTweenComponent.PlayForward ();
 
         Vector3 targetPosition;
@@ -41,12 +41,12 @@ public class FingerVerticalPromptObjectYoYo : FingerPromptObject {
         //设置位置
         mPromptIcon.transform.localPosition = targetPosition;
 
-        _spriteColorSequence = new Sequence();
-        _spriteColorSequence.Append(HOTween.To(mPromptIcon.transform, 0.8f, new TweenParms().Prop("localPosition", targetPosition - offset)));
-        _spriteColorSequence.Append(HOTween.To(mPromptIcon.transform, 0.8f, new TweenParms().Prop("localPosition", targetPosition)));
-		_spriteColorSequence.loops =-1;
+        sequence = new Sequence();
+        sequence.Append(HOTween.To(mPromptIcon.transform, 0.8f, new TweenParms().Prop("localPosition", targetPosition - offset)));
+        sequence.Append(HOTween.To(mPromptIcon.transform, 0.8f, new TweenParms().Prop("localPosition", targetPosition)));
+		sequence.loops =-1;
 		
-		mPromptPosTweenComponent = _spriteColorSequence;
+		mPromptPosTweenComponent = sequence;
 		mPromptPosTweenComponent.PlayForward();
 	}
 }

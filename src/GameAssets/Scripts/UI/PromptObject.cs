@@ -111,20 +111,20 @@ public class PromptObject
 		StopAllTweener();
 		
 		//透明动作
-		Sequence _spriteColorSequence = new Sequence ();
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.6f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon, 0.6f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,0.0f))));
-		_spriteColorSequence.loops = -1;
-		mPromptColorTweenComponent = _spriteColorSequence;
+		Sequence sequence = new Sequence ();
+		sequence.Append (HOTween.To (mPromptIcon, 0.6f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,1.0f))));
+		sequence.Append (HOTween.To (mPromptIcon, 0.6f, new TweenParms ().Prop ("color",  new Color (1.0f,1.0f,1.0f,0.0f))));
+		sequence.loops = -1;
+		mPromptColorTweenComponent = sequence;
 		mPromptColorTweenComponent.PlayForward ();
 			
 		//缩放动作
 		mPromptIcon.transform.localScale = new Vector3(scale,scale,1);
-		_spriteColorSequence = new Sequence ();
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon.transform, 0.6f, new TweenParms ().Prop ("localScale",  new Vector3 (scale+0.15f*scale,scale+0.15f*scale,1))));
-		_spriteColorSequence.Append (HOTween.To (mPromptIcon.transform, 0.6f, new TweenParms ().Prop ("localScale",  new Vector3 (scale-0.15f*scale,scale-0.15f*scale,1))));
-		_spriteColorSequence.loops = -1;
-		mPromptScaleTweenComponent = _spriteColorSequence;
+		sequence = new Sequence ();
+		sequence.Append (HOTween.To (mPromptIcon.transform, 0.6f, new TweenParms ().Prop ("localScale",  new Vector3 (scale+0.15f*scale,scale+0.15f*scale,1))));
+		sequence.Append (HOTween.To (mPromptIcon.transform, 0.6f, new TweenParms ().Prop ("localScale",  new Vector3 (scale-0.15f*scale,scale-0.15f*scale,1))));
+		sequence.loops = -1;
+		mPromptScaleTweenComponent = sequence;
 		mPromptScaleTweenComponent.PlayForward ();
 	}
 	

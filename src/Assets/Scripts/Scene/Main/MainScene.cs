@@ -104,7 +104,7 @@ public class MainScene : PBase {
 		}
 		
 		if (LastUpgradePage != PageNumber.None) {
-			EnterUpgrade ((PageNumber)LastUpgradePage);
+			EnterUpgrade (LastUpgradePage);
 		}
 	}
 	

@@ -136,12 +136,12 @@ public class MiniStore : MonoBehaviour {
 
 	protected void RefreshUI() {
 		string houseName = "House:" + mCurrentPage.ToString();
-		StoreTemplate sto = (StoreTemplate)StoreTemplate.Tem(houseName);
+		StoreTemplate sto = StoreTemplate.Tem(houseName);
 		LabBuyoneIap.text = Common.GetProductPriceByIapId(sto.IapId);
 		LabBuyoneDes.text = sto.Name;
 		SprBuyOneIcon.spriteName = sto.Icon;
 		SprBuyOneIcon.MakePixelPerfect();
-		sto = (StoreTemplate)StoreTemplate.Tem("Else:UnlockAll");
+		sto = StoreTemplate.Tem("Else:UnlockAll");
 		LabBuyallIap.text = Common.GetProductPriceByIapId(sto.IapId);
 		LabBuyallDes.text = sto.Name;
 		BtnGetFree.gameObject.SetActive(WJUtils.IsGetFreeRewardVideoReady() && !((bool)Singleton<UserData>.Instance.GetValue(houseName+"_video_done", false)));

@@ -40,21 +40,21 @@ public class DecorationSetting : Singleton<DecorationSetting> {
     }
 
     public void Refresh(DecorationType dt, bool showRightNow = false ) {
-        string xName = string.Empty;
+        string groupName = string.Empty;
         if (dt == DecorationType.Lamp) {
-            xName = "PR_Lamp";
+            groupName = "PR_Lamp";
         }
         else if (dt == DecorationType.Fountain) {
-            xName = "PR_Fountain";
+            groupName = "PR_Fountain";
         }
         else if (dt == DecorationType.Rail) {
-            xName = "PR_Rail";
+            groupName = "PR_Rail";
         }
         else {
-            xName = "PR_Bosk";
+            groupName = "PR_Bosk";
         }
 
-        GameObject obj = GameObject.Find( xName);
+        GameObject obj = GameObject.Find( groupName);
         
         if (obj != null){
             Transform trans = obj.transform;
