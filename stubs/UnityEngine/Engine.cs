@@ -15,7 +15,7 @@ namespace UnityEngine
         private static List<GameObject> s_objects = new List<GameObject>();
         private static List<KeyValuePair<Object, float>> s_pendingDestroys = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
-        internal static Action<float> s_tweenEngines;
+        internal static Action<float> s_updateHooks;
         private static Action s_resetHooks;
         internal static Action s_pendingLevel;
 
@@ -47,7 +47,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in behaviours) if (mb) RunInvokes(mb);
             foreach (MonoBehaviour mb in behaviours) if (mb) RunCoroutines(mb);
             foreach (Animation a in LiveComponents().OfType<Animation>().ToList()) if (a.enabled) a.Tick(dt);
-            if (s_tweenEngines != null) s_tweenEngines(dt);
+            if (s_updateHooks != null) s_updateHooks(dt);
             foreach (MonoBehaviour mb in LiveBehaviours()) if (mb.m_started && mb.isActiveAndEnabled) CallMessage(mb, "LateUpdate", null);
             RunDestroys();
             if (s_pendingLevel != null)
@@ -85,7 +85,7 @@ namespace UnityEngine
         /// <summary>Registers a part that the loop drives after the coroutines (a tween engine) or that Reset clears (either may be null).</summary>
         public static void AddHooks(Action<float> update, Action reset)
         {
-            s_tweenEngines += update;
+            s_updateHooks += update;
             s_resetHooks += reset;
         }
 

@@ -56,7 +56,7 @@ namespace UnityEngine
             Transform t = this;
             foreach (string part in name.Split('/'))
             {
-                t = t.FindChild(part, true);
+                t = t.FindDirectChild(part);
                 if (t == null) return null;
             }
             return t;
@@ -64,7 +64,7 @@ namespace UnityEngine
 
         public Transform FindChild(string name) { return Find(name); }
 
-        private Transform FindChild(string name, bool direct)
+        private Transform FindDirectChild(string name)
         {
             foreach (Transform child in m_children) if (child.name == name) return child;
             return null;
