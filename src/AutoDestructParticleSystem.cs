@@ -15,10 +15,10 @@ public class AutoDestructParticleSystem : MonoBehaviour
         particleInstance.transform.localScale = Vector3.one;
         particleInstance.transform.localRotation = Quaternion.identity;
         particleInstance.transform.position = positionInWorld;
-        AutoDestructParticleSystem child = particleInstance.GetComponent<AutoDestructParticleSystem>();
-        if (child == null)
+        AutoDestructParticleSystem autoDestruct = particleInstance.GetComponent<AutoDestructParticleSystem>();
+        if (autoDestruct == null)
         {
-            child = particleInstance.AddComponent<AutoDestructParticleSystem>();
+            particleInstance.AddComponent<AutoDestructParticleSystem>();
         }
         return particleInstance.GetComponent<ParticleSystem>();
     }
@@ -38,10 +38,10 @@ public class AutoDestructParticleSystem : MonoBehaviour
         particleInstance.transform.localRotation = Quaternion.identity;
         particleInstance.transform.localPosition = Vector3.zero;
         particleInstance.layer = parent.layer;
-        AutoDestructParticleSystem child = particleInstance.GetComponent<AutoDestructParticleSystem>();
-        if (!child)
+        AutoDestructParticleSystem autoDestruct = particleInstance.GetComponent<AutoDestructParticleSystem>();
+        if (!autoDestruct)
         {
-            child = particleInstance.AddComponent<AutoDestructParticleSystem>();
+            particleInstance.AddComponent<AutoDestructParticleSystem>();
         }
     }
 

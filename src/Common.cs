@@ -62,14 +62,14 @@ public class Common
     public static bool IsInAppPurchased(string iapId, bool checkAll = true)
     {
         // try all
-        string iapId2 = null;
+        string unlockAllIapId = null;
 
         if (checkAll)
         {
-            iapId2 = StoreTemplate.Tem("Else", "UnlockAll").IapId;
+            unlockAllIapId = StoreTemplate.Tem("Else", "UnlockAll").IapId;
         }
 
-        return WJUtils.IsInAppPurchased(iapId, iapId2);
+        return WJUtils.IsInAppPurchased(iapId, unlockAllIapId);
     }
 
     public static bool IsInAppPurchasedAll()
@@ -592,30 +592,30 @@ public class Common
                 }
                 break;
             case UmengEventType.decorateBuy:
-                int index = 0;
+                int ownedGoldItemCount = 0;
                 foreach (KeyValuePair<string, StoreTemplate> pair in StoreTemplate.Dic())
                 {
                     if (pair.Value.PaymentTypes == "TorvilorGold" && Common.IsItemOwned(pair.Key))
                     {
-                        index++;
+                        ownedGoldItemCount++;
                     }
                 }
-                if (index >= 1 && index <= 18)
+                if (ownedGoldItemCount >= 1 && ownedGoldItemCount <= 18)
                 {
-                    WJUtils.UmengEvent(type.ToString(), index.ToString());
+                    WJUtils.UmengEvent(type.ToString(), ownedGoldItemCount.ToString());
                 }
                 break;
             case UmengEventType.touchChr:
-                int num = (int)Singleton<UserData>.Instance.GetValue("touchChrCount", 0);
-                num++;
-                if (num <= 50)
+                int touchCount = (int)Singleton<UserData>.Instance.GetValue("touchChrCount", 0);
+                touchCount++;
+                if (touchCount <= 50)
                 {
-                    if (num == 1 || num == 2 || num == 3 || num == 4 || num == 5
-                        || num == 10 || num == 20 || num == 30 || num == 50)
+                    if (touchCount == 1 || touchCount == 2 || touchCount == 3 || touchCount == 4 || touchCount == 5
+                        || touchCount == 10 || touchCount == 20 || touchCount == 30 || touchCount == 50)
                     {
-                        WJUtils.UmengEvent(type.ToString(), num.ToString());
+                        WJUtils.UmengEvent(type.ToString(), touchCount.ToString());
                     }
-                    Singleton<UserData>.Instance.SetValue("touchChrCount", num);
+                    Singleton<UserData>.Instance.SetValue("touchChrCount", touchCount);
                 }
                 break;
         }

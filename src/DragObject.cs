@@ -100,7 +100,7 @@ public class DragObject : MonoBehaviour
         {
             if (gameObject.GetComponent<Collider>() == null)
             {
-                MeshCollider coll = gameObject.AddComponent<MeshCollider>() as MeshCollider;
+                MeshCollider coll = gameObject.AddComponent<MeshCollider>();
                 coll.isTrigger = true;
             }
         }
@@ -277,13 +277,13 @@ public class DragObject : MonoBehaviour
         if (NGUITools.FindInParents<UIRoot>(transform.parent) == null)
         {
             bool isHit;
-            Vector3 tempVec = CalculateTouchPointInWorld(out isHit);
+            Vector3 touchPoint = CalculateTouchPointInWorld(out isHit);
             mScaleFactor = 0;
             if (isHit)
             {
                 GameObject cameraGo = Camera.main.gameObject;
                 Vector3 campos = cameraGo.transform.position;
-                mScaleFactor = (gameObject.transform.position - campos).magnitude / (campos - tempVec).magnitude;
+                mScaleFactor = (gameObject.transform.position - campos).magnitude / (campos - touchPoint).magnitude;
             }
         }
     }
@@ -476,7 +476,7 @@ public class DragObject : MonoBehaviour
     public Vector3 CalcHitPosInWorld()
     {
         Camera camera;
-        Vector3 dragObjectLastPosInWorld = Vector3.zero;
+        Vector3 hitPoint = Vector3.zero;
         RaycastHit hit;
         if (NGUITools.FindInParents<UIRoot>(transform.parent) == null)
         {
@@ -490,10 +490,10 @@ public class DragObject : MonoBehaviour
         Ray ray = camera.ScreenPointToRay(UICamera.currentTouch.pos);
         if (Physics.Raycast(ray, out hit))
         {
-            dragObjectLastPosInWorld = hit.point;
+            hitPoint = hit.point;
         }
 
-        return dragObjectLastPosInWorld;
+        return hitPoint;
     }
 
     protected void DoTouchToolEffect()
@@ -509,7 +509,7 @@ public class DragObject : MonoBehaviour
 
     protected Vector3 CalculateTouchPointInWorld(out bool isHit)
     {
-        Vector3 dragObjectLastPosInWorld = Vector3.zero;
+        Vector3 hitPoint = Vector3.zero;
         RaycastHit[] hitInfos;
         var ray = Camera.main.ScreenPointToRay(UICamera.currentTouch.pos);
         hitInfos = Physics.RaycastAll(ray);
@@ -523,19 +523,19 @@ public class DragObject : MonoBehaviour
 
                 if (isHit)
                 {
-                    if ((Camera.main.transform.position - info.point).magnitude < (Camera.main.transform.position - dragObjectLastPosInWorld).magnitude)
+                    if ((Camera.main.transform.position - info.point).magnitude < (Camera.main.transform.position - hitPoint).magnitude)
                     {
-                        dragObjectLastPosInWorld = info.point;
+                        hitPoint = info.point;
                     }
                 }
                 else
                 {
-                    dragObjectLastPosInWorld = info.point;
+                    hitPoint = info.point;
                 }
                 isHit = true;
             }
         }
 
-        return dragObjectLastPosInWorld;
+        return hitPoint;
     }
 }

@@ -22,10 +22,10 @@ public class JumpyNumber : MonoBehaviour {
 
 			if(ResultValue != mValue)
 			{
-				int tickSign = ResultValue - mValue;
-				int mvalueDelta = Mathf.Max(1,(int)(Mathf.Abs(tickSign) * JumpyFactor));
-				mvalueDelta *= tickSign / Mathf.Abs(tickSign);
-				mValue += mvalueDelta;
+				int difference = ResultValue - mValue;
+				int step = Mathf.Max(1,(int)(Mathf.Abs(difference) * JumpyFactor));
+				step *= difference / Mathf.Abs(difference);
+				mValue += step;
 			}
 			GetComponent<UILabel>().text = PrefixStr + mValue.ToString();
 		}

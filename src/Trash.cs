@@ -25,10 +25,10 @@ public class Trash : MonoBehaviour
 	public bool Takeout(DragObject obj)
 	{
 		bool isinner = false;
-		Vector2 _pos = (Vector2)UICamera.mainCamera.WorldToScreenPoint(obj.transform.position);
-		Vector2 poss = (Vector2)UICamera.mainCamera.WorldToScreenPoint(mPoint.gameObject.transform.position);
+		Vector2 objScreenPos = (Vector2)UICamera.mainCamera.WorldToScreenPoint(obj.transform.position);
+		Vector2 pointScreenPos = (Vector2)UICamera.mainCamera.WorldToScreenPoint(mPoint.transform.position);
 
-		Vector2 delta = _pos - poss;
+		Vector2 delta = objScreenPos - pointScreenPos;
 		if(delta.magnitude <= TakeoutMinDistance)
 		{
 			if(OnTakeoutBegin != null)

@@ -5,24 +5,18 @@ public class GameRating : Singleton<GameRating>
 {
 	public int QueryMaxExperience(PageNumber gamePage)
 	{
-		GameInfoTemplate template;
-		template = GameInfoTemplate.Tem(gamePage);
-		return template.Experience;
+		return GameInfoTemplate.Tem(gamePage).Experience;
 	}
 
 	public int QueryCurrentExperience(PageNumber gamePage)
 	{
-		int exp;
-		exp = (int)Singleton<UserData>.Instance.GetValue(gamePage.ToString() + "CurrentExperience", 0);
-		return exp;
+		return (int)Singleton<UserData>.Instance.GetValue(gamePage.ToString() + "CurrentExperience", 0);
 	}
 
 	public int AddExperience(PageNumber gamePage, int value)
 	{
-		int oldExperience;
-		int newExperience;
-		oldExperience = QueryCurrentExperience(gamePage);
-		newExperience = oldExperience + value;
+		int oldExperience = QueryCurrentExperience(gamePage);
+		int newExperience = oldExperience + value;
 		newExperience = Mathf.Min(newExperience, QueryMaxExperience(gamePage));
 		Singleton<UserData>.Instance.SetValue(gamePage.ToString() + "CurrentExperience", newExperience);
 		return newExperience;
@@ -30,14 +24,10 @@ public class GameRating : Singleton<GameRating>
 
 	public int QueryRating(PageNumber gamePage)
 	{
-		int rating;
-		float currentExp;
-		float maxExp;
-		float ratio;
-		rating = 0;
-		currentExp = QueryCurrentExperience(gamePage);
-		maxExp = QueryMaxExperience(gamePage);
-		ratio = currentExp / maxExp;
+		int rating = 0;
+		float currentExp = QueryCurrentExperience(gamePage);
+		float maxExp = QueryMaxExperience(gamePage);
+		float ratio = currentExp / maxExp;
 		if (ratio >= GetRatio(3))
 		{
 			rating = 3;
@@ -55,8 +45,7 @@ public class GameRating : Singleton<GameRating>
 
 	public float GetRatio(int Rating)
 	{
-		float ratio;
-		ratio = 0;
+		float ratio = 0;
 		if (Rating <= 1)
 		{
 			ratio = 0.2f;
@@ -74,36 +63,29 @@ public class GameRating : Singleton<GameRating>
 
 	public int QueryPlayedTimes(PageNumber gamePage)
 	{
-		int times;
-		times = (int)Singleton<UserData>.Instance.GetValue(gamePage.ToString() + "_Played_Times", 0);
-		return times;
+		return (int)Singleton<UserData>.Instance.GetValue(gamePage.ToString() + "_Played_Times", 0);
 	}
 
 	public int AddPlayedTimes(PageNumber gamePage)
 	{
-		int times;
-		times = QueryPlayedTimes(gamePage) + 1;
+		int times = QueryPlayedTimes(gamePage) + 1;
 		Singleton<UserData>.Instance.SetValue(gamePage.ToString() + "_Played_Times", times);
 		return times;
 	}
 
 	public int QueryMaxGuest(PageNumber gamePage)
 	{
-		List<PeopleCountTemplate> arr;
-		int count;
-		int times;
-		count = 0;
-		times = 0;
-		times = QueryPlayedTimes(gamePage);
-		arr = PeopleCountTemplate.Lis(gamePage);
-		if (arr.Count > 0)
+		int count = 0;
+		int times = QueryPlayedTimes(gamePage);
+		List<PeopleCountTemplate> peopleCounts = PeopleCountTemplate.Lis(gamePage);
+		if (peopleCounts.Count > 0)
 		{
-			count = arr[arr.Count - 1].Count;
-			for (int i = 0; i < arr.Count; i++)
+			count = peopleCounts[peopleCounts.Count - 1].Count;
+			for (int i = 0; i < peopleCounts.Count; i++)
 			{
-				if ( times <= arr[i].PlayTimes)
+				if ( times <= peopleCounts[i].PlayTimes)
 				{
-					count = arr[i].Count;
+					count = peopleCounts[i].Count;
 					break;
 				}
 			}

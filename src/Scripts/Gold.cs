@@ -118,16 +118,16 @@ public class Gold : MonoBehaviour
 		copyGO.transform.localPosition = Number.transform.localPosition + new Vector3(0f, -10f, 0f);
 		copyGO.transform.localRotation = Quaternion.identity;
 		copyGO.transform.localScale = Vector3.one;
-		UILabel nn = copyGO.GetComponent<UILabel>();
+		UILabel copyLabel = copyGO.GetComponent<UILabel>();
 		Destroy(copyGO.GetComponent<JumpyNumber>());
 		Destroy(copyGO.GetComponent<TweenColor>());
-		nn.text = prefix + Mathf.Abs(count);
-		nn.color = color;
-		nn.alpha = 0.01f;
+		copyLabel.text = prefix + Mathf.Abs(count);
+		copyLabel.color = color;
+		copyLabel.alpha = 0.01f;
 		parms = new TweenParms();
 		parms.Delay(delay);
-		parms.Prop("localPosition", nn.transform.localPosition + new Vector3(0f, 60f, 0f));
-		HOTween.To(nn.transform, 0.3f * effectSpeed, parms);
+		parms.Prop("localPosition", copyLabel.transform.localPosition + new Vector3(0f, 60f, 0f));
+		HOTween.To(copyLabel.transform, 0.3f * effectSpeed, parms);
 		parms = new TweenParms();
 		parms.Prop("alpha", 1f);
 		parms.Delay(delay);
@@ -141,11 +141,11 @@ public class Gold : MonoBehaviour
 			parms.Prop("alpha", 0.01f);
 			parms.OnComplete(delegate()
 			{
-				Destroy(nn.gameObject);
+				Destroy(copyLabel.gameObject);
 			});
-			HOTween.To(nn, 0.15f * effectSpeed, parms);
+			HOTween.To(copyLabel, 0.15f * effectSpeed, parms);
 		});
-		HOTween.To(nn, 0.15f * effectSpeed, parms);
+		HOTween.To(copyLabel, 0.15f * effectSpeed, parms);
 	}
 
 	public void PlusGold(GameObject startPoint, int times, int eachcount, float goldscale = 0.6f, bool lowDepth = true)
@@ -158,17 +158,16 @@ public class Gold : MonoBehaviour
 		Vector3 endPt = GoldIcon.transform.position;
 		Vector3 endScreenPosition = UICamera.mainCamera.WorldToScreenPoint(endPt);
 		endScreenPosition.z = 0f;
-		Vector3 worldPosition = UICamera.mainCamera.ScreenToWorldPoint(endScreenPosition);
-		endPt = worldPosition;
+		endPt = UICamera.mainCamera.ScreenToWorldPoint(endScreenPosition);
 		for (int i=0; i<times; i++)
 		{
-			Vector3 scrPos = UICamera.mainCamera.ScreenToWorldPoint(
+			Vector3 itemPosition = UICamera.mainCamera.ScreenToWorldPoint(
 				screenPosition + new Vector3(Random.Range(-10f * goldscale, 10f * goldscale), 
 				Random.Range(0f, 20f * goldscale), 0.0f));
 			GameObject item = Instantiate(GoldIcon) as GameObject;
 			item.transform.parent = GoldIcon.transform.parent;
 			item.layer = GoldIcon.layer;
-			item.transform.position = scrPos;
+			item.transform.position = itemPosition;
 			item.transform.localRotation = Quaternion.identity;
 			item.transform.localScale = Vector3.one * goldscale;
 			UISprite sprite = item.GetComponent<UISprite>();

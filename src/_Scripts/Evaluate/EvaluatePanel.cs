@@ -73,19 +73,19 @@ public class EvaluatePanel : MonoBehaviour
         mStarList = new List<UISprite>();
 
         UISprite starsprite;
-        UIWidget newsprite = WJUtils.FindGameObjectByNameInAllChildren(gameObject, "slotwith").GetComponent<UIWidget>();
+        UIWidget starSlotBar = WJUtils.FindGameObjectByNameInAllChildren(gameObject, "slotwith").GetComponent<UIWidget>();
         for (int i = 1; i <= 3; i++)
         {
             starsprite = WJUtils.FindGameObjectByNameInAllChildren(gameObject, "star0" + i).GetComponent<UISprite>();
             starsprite.alpha = 0.01f;
             mStarList.Add(starsprite);
             Vector3 v3 = starsprite.transform.localPosition;
-            v3.x  = newsprite.width * Singleton<GameRating>.Instance.GetRatio(i);
+            v3.x  = starSlotBar.width * Singleton<GameRating>.Instance.GetRatio(i);
             starsprite.transform.localPosition = v3;
 
             starsprite = WJUtils.FindGameObjectByNameInAllChildren(gameObject, "starslot0" + i).GetComponent<UISprite>();
             v3 = starsprite.transform.localPosition;
-            v3.x = newsprite.width * Singleton<GameRating>.Instance.GetRatio(i);
+            v3.x = starSlotBar.width * Singleton<GameRating>.Instance.GetRatio(i);
             starsprite.transform.localPosition = v3;
 
         }
@@ -256,9 +256,8 @@ public class EvaluatePanel : MonoBehaviour
                     parms.Prop("alpha", 1f);
                     parms.Delay(0.5f * i);
                     parms.Ease(EaseType.EaseInOutBack);
-                    parms.OnComplete(delegate(TweenEvent Param)
+                    parms.OnComplete(delegate(TweenEvent t)
                     {
-                        TweenEvent t = Param;
                         AutoDestructParticleSystem.Generate(
                             "Particles/StarEffect/EvaStarEffect",
                             ((t.parms as object[])[0] as UISprite).transform.position);
@@ -377,7 +376,6 @@ public class EvaluatePanel : MonoBehaviour
     protected int CalcGoldReward()
     {
         GameRating rating = Singleton<GameRating>.Instance;
-        int gold = rating.QueryRating(GamePage) * mHeartCount * 10 + GameInfoTemplate.Tem(GamePage).GuestRewards * mHeartCount * 10;
-        return gold;
+        return rating.QueryRating(GamePage) * mHeartCount * 10 + GameInfoTemplate.Tem(GamePage).GuestRewards * mHeartCount * 10;
     }
 }

@@ -26,8 +26,7 @@ public class GameGuide : MonoBehaviour
     {
         GameObject root = WJNGUITools.GetActiveUIRootGameObject();
         GameObject go = NGUITools.AddChild(root, Resources.Load("UI/Common/Prefabs/GameGuide") as GameObject);//在当前场景根节点下
-        GameGuide bar = go.GetComponent<GameGuide>();
-        return bar;
+        return go.GetComponent<GameGuide>();
     }
 
     void Awake()
@@ -38,11 +37,11 @@ public class GameGuide : MonoBehaviour
         int noTransparencyWidth = screenWidth * 6;//防止对话框移动到屏幕外后露馅
         int noTransparencyHeight = screenHeight * 4;
         int maskSideWidth = noTransparencyWidth / 2 - 128;
-        int maskHori = 256;
+        int maskSideHeight = 256;
         SpriteTop.SetDimensions(noTransparencyWidth, noTransparencyHeight);
         SpriteBottom.SetDimensions(noTransparencyWidth, noTransparencyHeight);
-        SpriteLeft.SetDimensions(maskSideWidth, maskHori);
-        SpriteRight.SetDimensions(maskSideWidth, maskHori);
+        SpriteLeft.SetDimensions(maskSideWidth, maskSideHeight);
+        SpriteRight.SetDimensions(maskSideWidth, maskSideHeight);
 
         MaskWidget.transform.localPosition = new Vector3(0, -600, 0);//初始看不见的地方
 
