@@ -284,8 +284,7 @@ public abstract class PBase : MonoBehaviour
 
     protected void AutoInitPlayers()
     {
-        PageNumber pgnum = GetPageNum();
-        if (pgnum == PageNumber.Main)
+        if (GetPageNum() == PageNumber.Main)
         {
             GeneratePlayerToMainSceneBegin();
             GeneratePlayerToMainScene<Rambler>(EntityType.Dog);
@@ -913,10 +912,10 @@ public abstract class PBase : MonoBehaviour
 
     public void Pay(Guest guest)
     {
-        int rndcount = (guest.Type == EntityType.Tuhao) ? 5 : 1;
-        rndcount *= GameInfoTemplate.Tem(GetPageNum().ToString()).GuestRewards;
+        int goldCount = (guest.Type == EntityType.Tuhao) ? 5 : 1;
+        goldCount *= GameInfoTemplate.Tem(GetPageNum().ToString()).GuestRewards;
         mGold.PlusGold(guest.HandLocation.gameObject, 3, 0, 0.6f, true);
-        mGold.PlusGold(rndcount, new Color(0.6f, 1, 0f), "+", 3f, 1f, false);
+        mGold.PlusGold(goldCount, new Color(0.6f, 1, 0f), "+", 3f, 1f, false);
     }
 
     public void Getgold(GameObject position, int showtimes, int goldcount)

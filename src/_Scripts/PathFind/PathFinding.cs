@@ -252,7 +252,7 @@ public class PathFinding : MonoBehaviour
             return;
 
         int index = CalcIndex(with, height);
-        Tile frameTile = mTiles[index];
+        Tile rootTile = mTiles[index];
 
         // 添加待对比的数据
         mPaths.Add(new PathPoint(with, height));
@@ -267,18 +267,18 @@ public class PathFinding : MonoBehaviour
                 tile = mTiles[CalcIndex(mPaths[i].With, mPaths[i].Height)];
 
                 // 添加边和上下左右四个方向
-                AppendPoint(mNewPaths, mPaths[i].With, mPaths[i].Height + 1, tile, frameTile);
-                AppendPoint(mNewPaths, mPaths[i].With, mPaths[i].Height - 1, tile, frameTile);
-                AppendPoint(mNewPaths, mPaths[i].With - 1, mPaths[i].Height, tile, frameTile);
-                AppendPoint(mNewPaths, mPaths[i].With + 1, mPaths[i].Height, tile, frameTile);
+                AppendPoint(mNewPaths, mPaths[i].With, mPaths[i].Height + 1, tile, rootTile);
+                AppendPoint(mNewPaths, mPaths[i].With, mPaths[i].Height - 1, tile, rootTile);
+                AppendPoint(mNewPaths, mPaths[i].With - 1, mPaths[i].Height, tile, rootTile);
+                AppendPoint(mNewPaths, mPaths[i].With + 1, mPaths[i].Height, tile, rootTile);
 
                 if (AllDirection)
                 {
                     // 增加左上右上左下右下
-                    AppendPoint(mNewPaths, mPaths[i].With - 1, mPaths[i].Height + 1, tile, frameTile);
-                    AppendPoint(mNewPaths, mPaths[i].With - 1, mPaths[i].Height - 1, tile, frameTile);
-                    AppendPoint(mNewPaths, mPaths[i].With + 1, mPaths[i].Height + 1, tile, frameTile);
-                    AppendPoint(mNewPaths, mPaths[i].With + 1, mPaths[i].Height - 1, tile, frameTile);
+                    AppendPoint(mNewPaths, mPaths[i].With - 1, mPaths[i].Height + 1, tile, rootTile);
+                    AppendPoint(mNewPaths, mPaths[i].With - 1, mPaths[i].Height - 1, tile, rootTile);
+                    AppendPoint(mNewPaths, mPaths[i].With + 1, mPaths[i].Height + 1, tile, rootTile);
+                    AppendPoint(mNewPaths, mPaths[i].With + 1, mPaths[i].Height - 1, tile, rootTile);
                 } 
             }
 
@@ -499,7 +499,7 @@ public class PathFinding : MonoBehaviour
             return resPos;
 
         int index = CalcIndex(currentP.With, currentP.Height);
-        Tile frameTile = mTiles[index];
+        Tile rootTile = mTiles[index];
 
         // 添加待对比的数据
         mPaths.Add(new PathPoint(currentP.With, currentP.Height));
@@ -514,18 +514,18 @@ public class PathFinding : MonoBehaviour
                 tile = mTiles[CalcIndex(mPaths[i].With, mPaths[i].Height)];
 
                 // 添加边和上下左右四个方向
-                AppendPoint(mNewPaths, mPaths[i].With, mPaths[i].Height + 1, tile, frameTile, false);
-                AppendPoint(mNewPaths, mPaths[i].With, mPaths[i].Height - 1, tile, frameTile, false);
-                AppendPoint(mNewPaths, mPaths[i].With - 1, mPaths[i].Height, tile, frameTile, false);
-                AppendPoint(mNewPaths, mPaths[i].With + 1, mPaths[i].Height, tile, frameTile, false);
+                AppendPoint(mNewPaths, mPaths[i].With, mPaths[i].Height + 1, tile, rootTile, false);
+                AppendPoint(mNewPaths, mPaths[i].With, mPaths[i].Height - 1, tile, rootTile, false);
+                AppendPoint(mNewPaths, mPaths[i].With - 1, mPaths[i].Height, tile, rootTile, false);
+                AppendPoint(mNewPaths, mPaths[i].With + 1, mPaths[i].Height, tile, rootTile, false);
 
                 if (AllDirection)
                 {
                     // 增加左上右上左下右下
-                    AppendPoint(mNewPaths, mPaths[i].With - 1, mPaths[i].Height + 1, tile, frameTile, false);
-                    AppendPoint(mNewPaths, mPaths[i].With - 1, mPaths[i].Height - 1, tile, frameTile, false);
-                    AppendPoint(mNewPaths, mPaths[i].With + 1, mPaths[i].Height + 1, tile, frameTile, false);
-                    AppendPoint(mNewPaths, mPaths[i].With + 1, mPaths[i].Height - 1, tile, frameTile, false);
+                    AppendPoint(mNewPaths, mPaths[i].With - 1, mPaths[i].Height + 1, tile, rootTile, false);
+                    AppendPoint(mNewPaths, mPaths[i].With - 1, mPaths[i].Height - 1, tile, rootTile, false);
+                    AppendPoint(mNewPaths, mPaths[i].With + 1, mPaths[i].Height + 1, tile, rootTile, false);
+                    AppendPoint(mNewPaths, mPaths[i].With + 1, mPaths[i].Height - 1, tile, rootTile, false);
                 }
             }
 

@@ -33,14 +33,14 @@ public class EntiesManager
         p.Type = type;
         p.RefreshDress();
 
-        GameObject goF = GameObject.Find(string.Format("Art/{0}", mEntityGameObjectName));
-        if (goF == null)
+        GameObject entityRoot = GameObject.Find(string.Format("Art/{0}", mEntityGameObjectName));
+        if (entityRoot == null)
         {
-            goF = new GameObject();
-            goF.name = mEntityGameObjectName;
-            goF.transform.parent = GameObject.Find("Art").transform;
+            entityRoot = new GameObject();
+            entityRoot.name = mEntityGameObjectName;
+            entityRoot.transform.parent = GameObject.Find("Art").transform;
         }
-        goP.transform.parent = goF.transform;
+        goP.transform.parent = entityRoot.transform;
         goP.transform.localPosition = Vector3.zero;
         goP.transform.localScale = Vector3.one;
         p.gameObject.SetActive(true);

@@ -37,7 +37,7 @@ public class Entity : MonoBehaviour
                 !animation.IsPlaying(mCurrentAnimationName) ||
                 mMaxAniCompletedProcess <= animation[mCurrentAnimationName].time / animation[mCurrentAnimationName].length)
             {
-                string n = mCurrentAnimationName;
+                string completedName = mCurrentAnimationName;
                 mCurrentAnimationName = string.Empty;
                 if (OnAnimationCompleted != null)
                 {
@@ -45,10 +45,10 @@ public class Entity : MonoBehaviour
                 }
                 if (OnAnimationCompletedWithName != null)
                 {
-                    OnAnimationCompletedWithName(n, this);
+                    OnAnimationCompletedWithName(completedName, this);
                 }
 
-                OnNotifyAnimationCompleted(n);
+                OnNotifyAnimationCompleted(completedName);
             }
         }
     }

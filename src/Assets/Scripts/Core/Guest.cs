@@ -74,7 +74,7 @@ public class GuestStageTransfer : GuestStage
         }
         else
         {
-            if (( int ) Random.Range(0, 2) == 0)
+            if (Random.Range(0, 2) == 0)
             {
                 Performer.SetNextStage("GuestStageIdle");
             }
@@ -353,13 +353,13 @@ public class Guest : Player
 #endregion
 
 #region 实现于Player
-    protected override void OnNotifyPlayAnimation(string animationName,EntityType Type)
+    protected override void OnNotifyPlayAnimation(string animationName,EntityType type)
     {
-        base.OnNotifyPlayAnimation(animationName, Type);
+        base.OnNotifyPlayAnimation(animationName, type);
 
         if (animationName == "Jump")
         {
-            string id = AnimalSoundTemplate.Tem(Type.ToString(), animationName).soundID;
+            string id = AnimalSoundTemplate.Tem(type.ToString(), animationName).soundID;
             Common.PlaySoundEffect3D(gameObject, id);
         }
         else if(mPerformer.GetCurStage() == "GuestStageWaiting" || mPerformer.GetCurStage() == "GuestStageIdle")
@@ -370,7 +370,7 @@ public class Guest : Player
         {
             if (animationName == "Angry")
             {
-                string id = AnimalSoundTemplate.Tem(Type.ToString(), 
+                string id = AnimalSoundTemplate.Tem(type.ToString(), 
                     animationName + (IsEatAngry ? "_eat" : string.Empty)).soundID;
                 if (id != string.Empty)
                 {
@@ -379,7 +379,7 @@ public class Guest : Player
             }
             else
             {
-                string id = AnimalSoundTemplate.Tem(Type.ToString(), animationName).soundID;
+                string id = AnimalSoundTemplate.Tem(type.ToString(), animationName).soundID;
                 if (id != string.Empty)
                 {
                     Common.PlaySoundEffect3D(gameObject, id);
@@ -452,10 +452,10 @@ public class Guest : Player
     }
     public void ShowRecipeTips()
     {
-        GameObject obj;
+        GameObject content;
         Vector3 pos;
-        float time;
-        Pbase.ShowRecipe(out obj, out time, out mRecipe);
+        float scale;
+        Pbase.ShowRecipe(out content, out scale, out mRecipe);
 
         if (Pbase.CurGuestQueue.IsInLeftQueue(this))
         {
@@ -466,7 +466,7 @@ public class Guest : Player
             pos = new Vector3(-0.1f, 0.1f, -0.6f);
         }
         mRecipeTips = RecipeTips.Append(this, pos);
-        mRecipeTips.Show(obj, time);
+        mRecipeTips.Show(content, scale);
     }
 
     public void Pay()

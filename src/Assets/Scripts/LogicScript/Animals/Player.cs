@@ -31,7 +31,7 @@ public class Player : MonoBehaviour {
         set {
             mMainEntity = value;
 
-            DragObject dragObject = mMainEntity.gameObject.AddComponent<DragObject>() as DragObject;
+            DragObject dragObject = mMainEntity.gameObject.AddComponent<DragObject>();
             mMainEntity.transform.parent = gameObject.transform;
             mMainEntity.transform.localPosition = Vector3.zero;
             mMainEntity.transform.localRotation = Quaternion.Euler(new Vector3(0, 180, 0));
@@ -64,7 +64,7 @@ public class Player : MonoBehaviour {
         }
 
     }
-    protected virtual void OnNotifyPlayAnimation(string animationName, EntityType Type) {
+    protected virtual void OnNotifyPlayAnimation(string animationName, EntityType type) {
     }
 
     public bool IsPause {
@@ -112,7 +112,7 @@ public class Player : MonoBehaviour {
 
             // 移除所有的衣服
             string[] clothPartNames = Common.IsChristmasDay() ? animalChristmasTem.Clothes.Split( ':' ) : animalTem.Clothes.Split( ':' );
-            GameObject clothLocation = WJUtils.FindGameObjectByNameInAllChildren( MainEntity.gameObject, clothPartNames[0] );
+            GameObject clothLocation;
             
             for( int i=0; i<5; i++ ) {
                 clothLocation = WJUtils.FindGameObjectByNameInAllChildren( MainEntity.gameObject, "CH_Clothes_0" + i );
