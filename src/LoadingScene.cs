@@ -28,19 +28,19 @@ public class LoadingScene : MonoBehaviour
 
 	void Awake()
 	{
-		UIPanel pGameSceneUi = gameObject.GetComponent<UIPanel>();
-		pGameSceneUi.alpha = 0.0f;
+		UIPanel panel = gameObject.GetComponent<UIPanel>();
+		panel.alpha = 0.0f;
 	}
 
 	void Start()
 	{
 		DontDestroyOnLoad(gameObject);
 
-		UIPanel pGameSceneUi = gameObject.GetComponent<UIPanel>();
+		UIPanel panel = gameObject.GetComponent<UIPanel>();
 		TweenParms tweenParms = new TweenParms();
 		tweenParms.Prop("alpha", 1.0f);
 		tweenParms.OnComplete(LoadNextScene);
-		HOTween.To(pGameSceneUi, FADE_TIME, tweenParms);
+		HOTween.To(panel, FADE_TIME, tweenParms);
 	}
 
 	private float m_startLoadingTime;
@@ -87,11 +87,11 @@ public class LoadingScene : MonoBehaviour
 
 	private void LoadComplete()
 	{
-		UIPanel pGameSceneUi = gameObject.GetComponent<UIPanel>();
+		UIPanel panel = gameObject.GetComponent<UIPanel>();
 		TweenParms tweenParms = new TweenParms();
 		tweenParms.Prop("alpha", 0.0f);
 		tweenParms.OnComplete(ReleaseSelf);
-		HOTween.To(pGameSceneUi, FADE_TIME, tweenParms);
+		HOTween.To(panel, FADE_TIME, tweenParms);
 	}
 
 	private void ReleaseSelf()

@@ -73,12 +73,12 @@ public class StagePerformer
 			mStages[mNextStage].Name = mNextStage;
 			mStages[mNextStage].Performer = this;
 			
-			string tmpNStr = mNextStage;
+			string nextStage = mNextStage;
 			
 			if (mCurStage != null)
 				mCurStage.OnExit();
 			
-			mNextStage = tmpNStr;
+			mNextStage = nextStage;
 			mCurStage = mStages[mNextStage];
 			mNextStage = "None";
 			

@@ -22,7 +22,7 @@ public class P002Scene: PBase {
 	protected List<DragItem> mSauceBottle = new List<DragItem>();
 	[HideInInspector]
 	public GameObject hotDogTemplate;
-	private GameObject tmpDoneOver;
+	private GameObject mDoneEffect;
 	private int hotDogCount = 0;
 	private int preSauceID = 0;
 	private int currSauceID = 0;
@@ -101,47 +101,47 @@ public class P002Scene: PBase {
 		recipe.Add(sprites[4],1);
 		
 		content = new GameObject();
-		UISprite sp1 = NGUITools.AddSprite(NGUITools.AddChild(content), P002UIAtlas, sprites[5]);
-		sp1.MakePixelPerfect();
-		sp1.gameObject.transform.localPosition = new Vector3(0, 20, 0);
-		sp1 = NGUITools.AddSprite(NGUITools.AddChild(content), P002UIAtlas, sprites[4]);
-		sp1.MakePixelPerfect();
-		sp1.gameObject.transform.localPosition = new Vector3(0, 30, 0);
-		sp1 = NGUITools.AddSprite(NGUITools.AddChild(content), P002UIAtlas, sprites[6]);
-		sp1.MakePixelPerfect();
-		sp1.gameObject.transform.localPosition = new Vector3(0, 40, 0);
+		UISprite sprite = NGUITools.AddSprite(NGUITools.AddChild(content), P002UIAtlas, sprites[5]);
+		sprite.MakePixelPerfect();
+		sprite.gameObject.transform.localPosition = new Vector3(0, 20, 0);
+		sprite = NGUITools.AddSprite(NGUITools.AddChild(content), P002UIAtlas, sprites[4]);
+		sprite.MakePixelPerfect();
+		sprite.gameObject.transform.localPosition = new Vector3(0, 30, 0);
+		sprite = NGUITools.AddSprite(NGUITools.AddChild(content), P002UIAtlas, sprites[6]);
+		sprite.MakePixelPerfect();
+		sprite.gameObject.transform.localPosition = new Vector3(0, 40, 0);
 		
-		int random_num = UnityEngine.Random.Range(1,3);
-		int rand_num = UnityEngine.Random.Range(0,5);
-		int rand_num1 = UnityEngine.Random.Range(0,4);
-		int rand_num2 = UnityEngine.Random.Range(0,4);
+		int sauceCount = UnityEngine.Random.Range(1,3);
+		int sauceIndex = UnityEngine.Random.Range(0,5);
+		int firstSauceIndex = UnityEngine.Random.Range(0,4);
+		int secondSauceIndex = UnityEngine.Random.Range(0,4);
 		
 		if(IsNewbieGuiding()){
-			random_num = 1;
-			rand_num = 4;
+			sauceCount = 1;
+			sauceIndex = 4;
 		}
 		
-		switch(random_num){
+		switch(sauceCount){
 		case 1:
-			if(rand_num == 4)
+			if(sauceIndex == 4)
 				break;
-			sp1 = NGUITools.AddSprite(NGUITools.AddChild(content), P002UIAtlas, sprites[rand_num]);
-			sp1.gameObject.transform.localPosition = new Vector3(0,25,0);
-			sp1.MakePixelPerfect();
-			recipe.Add(sprites[rand_num],1);
+			sprite = NGUITools.AddSprite(NGUITools.AddChild(content), P002UIAtlas, sprites[sauceIndex]);
+			sprite.gameObject.transform.localPosition = new Vector3(0,25,0);
+			sprite.MakePixelPerfect();
+			recipe.Add(sprites[sauceIndex],1);
 			break;
 		case 2:
-			if(rand_num1 == rand_num2)
+			if(firstSauceIndex == secondSauceIndex)
 				break;
-			sp1 = NGUITools.AddSprite(NGUITools.AddChild(content), P002UIAtlas, sprites[rand_num1]);
-			sp1.gameObject.transform.localPosition = new Vector3(0,32,0);
-			sp1.MakePixelPerfect();
-			recipe.Add(sprites[rand_num1],1);
+			sprite = NGUITools.AddSprite(NGUITools.AddChild(content), P002UIAtlas, sprites[firstSauceIndex]);
+			sprite.gameObject.transform.localPosition = new Vector3(0,32,0);
+			sprite.MakePixelPerfect();
+			recipe.Add(sprites[firstSauceIndex],1);
 			
-			sp1 = NGUITools.AddSprite(NGUITools.AddChild(content), P002UIAtlas, sprites[rand_num2]);
-			sp1.gameObject.transform.localPosition = new Vector3(0,13,0);
-			sp1.MakePixelPerfect();
-			recipe.Add(sprites[rand_num2],1);			
+			sprite = NGUITools.AddSprite(NGUITools.AddChild(content), P002UIAtlas, sprites[secondSauceIndex]);
+			sprite.gameObject.transform.localPosition = new Vector3(0,13,0);
+			sprite.MakePixelPerfect();
+			recipe.Add(sprites[secondSauceIndex],1);			
 			break;
 		}
 
@@ -181,7 +181,7 @@ public class P002Scene: PBase {
 	
 	protected bool OnSauceBottleMoving(DragObject obj, Vector2 delta){
 		DragItem currBottle = obj as DragItem;
-		currSauceID = int.Parse(currBottle.name.ToString());
+		currSauceID = int.Parse(currBottle.name);
 		//判断覆盖上一个酱料优化
 		if(currSauceID == preSauceID)
 			return false;
@@ -199,7 +199,7 @@ public class P002Scene: PBase {
 				for(int i = 1; i <= 4; i++){
 					mSauceBottle[i-1].enabled = true;
 				}
-				preSauceID = int.Parse(currBottle.name.ToString());
+				preSauceID = int.Parse(currBottle.name);
 			});
 			return true;
 		}
@@ -207,7 +207,6 @@ public class P002Scene: PBase {
 	}
 	
 	protected bool OnSauceBottlGoBack(DragObject obj){
-		DragItem currBottle = obj as DragItem;
 		mDish.enabled = true;
 		return false;
 	}
@@ -223,8 +222,8 @@ public class P002Scene: PBase {
 			GameObject.Destroy(breadForDish.GetComponent<Collider>());
 			mRecipe.Add("bread001", 1);
 			SetBreadState(P002BreadState.Putbread);
-			breadForDish.gameObject.transform.FindChild("bread001").GetComponent<UISprite>().depth = 2;
-			breadForDish.gameObject.transform.localRotation = Quaternion.identity;
+			breadForDish.transform.FindChild("bread001").GetComponent<UISprite>().depth = 2;
+			breadForDish.transform.localRotation = Quaternion.identity;
 			
 			LaunchGuideMove(GameObject.Find("hotdog001"), new Vector3(0.1f, -0.1f, 0f), hotDogTemplate, Vector3.zero, new Vector3(0f, 0f, 0f), 1f, false);
 			Common.PlaySoundEffect("general:put");
@@ -280,13 +279,13 @@ public class P002Scene: PBase {
 	}
 	
 	protected bool StartMoveHotdog(DragObject obj){
-		tmpDoneOver.SetActive(false);
+		mDoneEffect.SetActive(false);
 		Common.PlaySoundEffect("P002:004");
 		return false;
 	}
 	
 	protected bool HotdogGoBack(DragObject obj){
-		tmpDoneOver.SetActive(true);
+		mDoneEffect.SetActive(true);
 		return false;
 	}
 	
@@ -428,7 +427,7 @@ public class P002Scene: PBase {
 		tmpDone.AddComponent<RenderQueueAdjust>().RenderQueue = 3005;
 		if(!tmpDone.activeSelf)
 			tmpDone.SetActive(true);
-		tmpDoneOver = tmpDone;
+		mDoneEffect = tmpDone;
 		go.GetComponent<BoxCollider>().enabled = true;
 		
 		LaunchGuideMove(hotDogTemplate, new Vector3(0.1f, 0f, 0f), 

@@ -248,7 +248,7 @@ public class P001Scene : PBase
 
     #region 选择面包
     //拖动下面面包
-    protected bool OnBottleBreadMoving(DragObject obj, Vector2 delta)
+    protected bool OnBottomBreadMoving(DragObject obj, Vector2 delta)
     {
         DragItem bread = obj as DragItem;
         if (mGameState == P001GameState.Start && bread.IsTriggerPointsInCircularRegionByScreenCoord(mDish.gameObject, 100f))
@@ -432,11 +432,11 @@ public class P001Scene : PBase
             mBreads[i].GobackSpriteName = istop ? "bread002" : "bread001";
             mBreads[i].GobackSpriteAlpha = 0.01f;
 
-            mBreads[i].OnMoving -= OnBottleBreadMoving;
+            mBreads[i].OnMoving -= OnBottomBreadMoving;
             mBreads[i].OnMoving -= OnTopBreadMoving;
 
             if (istop) mBreads[i].OnMoving += OnTopBreadMoving;
-            else mBreads[i].OnMoving += OnBottleBreadMoving;
+            else mBreads[i].OnMoving += OnBottomBreadMoving;
         }
     }
 
@@ -508,14 +508,14 @@ public class P001Scene : PBase
         parms.Ease(EaseType.EaseInOutBack);
         parms.OnComplete(delegate()
         {
-            GameObject ago = GameObject.Instantiate(WJUtils.FindGameObjectByNameInAllChildren(GameObject.Find("Screen_Bottom"), "sauceTemplate")) as GameObject;
-            ago.transform.parent = container.transform;
-            ago.transform.localPosition = new Vector3(0f, (container.transform.childCount - 1) * 20f, 0f);
-            ago.transform.localScale = Vector3.one * 0.1f;
-            ago.transform.localRotation = Quaternion.identity;
-            ago.SetActive(true);
+            GameObject sauce = GameObject.Instantiate(WJUtils.FindGameObjectByNameInAllChildren(GameObject.Find("Screen_Bottom"), "sauceTemplate")) as GameObject;
+            sauce.transform.parent = container.transform;
+            sauce.transform.localPosition = new Vector3(0f, (container.transform.childCount - 1) * 20f, 0f);
+            sauce.transform.localScale = Vector3.one * 0.1f;
+            sauce.transform.localRotation = Quaternion.identity;
+            sauce.SetActive(true);
 
-            UISprite sprite = ago.GetComponent<UISprite>();
+            UISprite sprite = sauce.GetComponent<UISprite>();
             if (sprite != null)
             {
                 Common.PlaySoundEffect("P001:003");     //红酒倒入高脚杯的声音

@@ -172,43 +172,43 @@ public class P003Glass : DragItem
 		tp.Delay(0.5f);
 		HOTween.To(Liquid, 1.5f, tp);
 		
-		Color c1 = Color.white;
+		Color tintColor = Color.white;
 		if(spriteName == "glass001_01")
 		{
-			c1 = new Color(62f, 33f, 135f, 255f);
+			tintColor = new Color(62f, 33f, 135f, 255f);
 		}
 		else if(spriteName == "glass001_02")
 		{
-			c1 = new Color(225f, 26f, 23f, 255f);
+			tintColor = new Color(225f, 26f, 23f, 255f);
 		}
 		else if(spriteName == "glass001_03")
 		{
-			c1 = new Color(84f, 0f, 135f, 255f);
+			tintColor = new Color(84f, 0f, 135f, 255f);
 		}
 		else if(spriteName == "glass001_04")
 		{
-			c1 = new Color(128f, 126f, 0f, 255f);
+			tintColor = new Color(128f, 126f, 0f, 255f);
 		}
 		else if(spriteName == "glass001_05")
 		{
-			c1 = new Color(78f, 135f, 0f, 255f);
+			tintColor = new Color(78f, 135f, 0f, 255f);
 		}
 		else if(spriteName == "glass001_06")
 		{
-			c1 = new Color(139f, 84f, 0f, 255f);
+			tintColor = new Color(139f, 84f, 0f, 255f);
 		}
 		else if(spriteName == "glass001_07")
 		{
-			c1 = new Color(255f, 255f, 255f, 255f);
+			tintColor = new Color(255f, 255f, 255f, 255f);
 		}
 		else if(spriteName == "glass001_08")
 		{
-			c1 = new Color(43f, 14f, 17f, 255f);
+			tintColor = new Color(43f, 14f, 17f, 255f);
 		}
 		
 		ParticleControl pc = ParticleControl.Generate(EffectPoint, Vector3.zero, "PourWater");
 		ParticleRenderer pr = pc.gameObject.GetComponent<ParticleRenderer>();
-		pr.material.SetColor("_TintColor", c1 / 255f);
+		pr.material.SetColor("_TintColor", tintColor / 255f);
 
 		pc.Emit (1.5f);
 
