@@ -226,7 +226,7 @@ public class P009Scene : PBase
         if (isCanMoveCake&&dragitem.IsTriggerPointsInCircularRegionByScreenCoord(mDish.gameObject, 100))
         {
             mRecipe.Remove("cake00" + CakeID);
-            CakeID = int.Parse(dragitem.name.ToString());
+            CakeID = int.Parse(dragitem.name);
             preCake = currCake;
             allCake.Add(currCake);
             GameObject cake = CloneAndRestoreDragItem(dragitem);
@@ -298,7 +298,7 @@ public class P009Scene : PBase
         {
             dragitem.enabled = false;//奶油原材料失效
             dragitem.RemoveEventFocus();
-            CreamID = int.Parse(dragitem.name.ToString());
+            CreamID = int.Parse(dragitem.name);
 
             LaunchGuideWaiting();
 
@@ -381,16 +381,16 @@ public class P009Scene : PBase
         if (dragitem.IsTriggerPointsInCircularRegionByScreenCoord(mDish.gameObject, 150))
         {
             mRecipe.Remove("seasoning_placed_00" + SeasonID.ToString());
-            SeasonID = int.Parse(dragitem.name.ToString());
+            SeasonID = int.Parse(dragitem.name);
             if (SeasonID <= 3)
             {
                 preSeason = currSeason;
-                GameObject season = CloneAndRestoreDragItem(dragitem);
-                PutInDish(season, 75);
+                GameObject fruit = CloneAndRestoreDragItem(dragitem);
+                PutInDish(fruit, 75);
 
                 dragitem.OnGoBack += OnFruitGoBack;
 
-                currSeason = season;
+                currSeason = fruit;
 
                 for (int i = 4; i <= 6; i++)
                 {

@@ -145,7 +145,6 @@ public class P008Scene : PBase
 
     protected override void OnNotifyShowRecipe(out GameObject content, out float scale, out Recipe recipe)
     {
-		string[] Moulds = new string[] { "mould001", "mould002", "mould003", "mould004", "mould005", "mould006" };
         string[] greyChocolates = new string[] { "chocolate001_B", "chocolate002_B", "chocolate003_B", "chocolate004_B", "chocolate005_B", "chocolate006_B" };
         string[] whiteChocolates = new string[] { "chocolate001_W", "chocolate002_W", "chocolate003_W", "chocolate004_W", "chocolate005_W", "chocolate006_W" };
         string[] seasoning = new string[] 
@@ -159,12 +158,12 @@ public class P008Scene : PBase
         recipe = new Recipe();
         content = new GameObject();
         UISprite sprite = null;
-        int random = UnityEngine.Random.Range(1, 3);
+        int chocolateId = UnityEngine.Random.Range(1, 3);
         if (IsNewbieGuiding())
         {
-            random = 2;
+            chocolateId = 2;
         }
-        switch(random)
+        switch(chocolateId)
         {
             case 1:
                 int greyIndex = UnityEngine.Random.Range(0, 6);
@@ -172,16 +171,13 @@ public class P008Scene : PBase
 				sprite.MakePixelPerfect();
 				sprite.gameObject.transform.localPosition = new Vector3(10, 30, 0);
 			   
-                int seasonIndex = UnityEngine.Random.Range(0, 4);
-                sprite = NGUITools.AddSprite(NGUITools.AddChild(content), P008Atlas, seasoning[seasonIndex]);
+                int greySeasonIndex = UnityEngine.Random.Range(0, 4);
+                sprite = NGUITools.AddSprite(NGUITools.AddChild(content), P008Atlas, seasoning[greySeasonIndex]);
                 sprite.transform.localScale = new Vector3(0.8f, 0.8f, 1);
                 sprite.MakePixelPerfect();
                 sprite.gameObject.transform.localPosition = new Vector3(10, 30, 0);
-                recipe.Add((seasoning[seasonIndex]).ToString(), 1);
+                recipe.Add(seasoning[greySeasonIndex], 1);
                
-
-                sprite.MakePixelPerfect();
-                sprite.gameObject.transform.localPosition = new Vector3(10, 30, 0);
 
                 recipe.Add("chocolate1", 1);
                 recipe.Add("mould00"+(greyIndex + 1).ToString(), 1);
@@ -196,19 +192,16 @@ public class P008Scene : PBase
 				sprite.MakePixelPerfect();
 				sprite.gameObject.transform.localPosition = new Vector3(10, 30, 0);
 			   
-                int seasonIndex1 = UnityEngine.Random.Range(0, 4);
+                int whiteSeasonIndex = UnityEngine.Random.Range(0, 4);
                 if (IsNewbieGuiding())
                 {
-                    seasonIndex1 = 0;
+                    whiteSeasonIndex = 0;
                 }
-                sprite = NGUITools.AddSprite(NGUITools.AddChild(content), P008Atlas, seasoning[seasonIndex1]);
+                sprite = NGUITools.AddSprite(NGUITools.AddChild(content), P008Atlas, seasoning[whiteSeasonIndex]);
 
                 sprite.MakePixelPerfect();
                 sprite.gameObject.transform.localPosition = new Vector3(10, 30, 0);
-                recipe.Add((seasoning[seasonIndex1]).ToString(), 1);
-
-                sprite.MakePixelPerfect();
-                sprite.gameObject.transform.localPosition = new Vector3(10, 30, 0);
+                recipe.Add(seasoning[whiteSeasonIndex], 1);
 
                 recipe.Add("chocolate2", 1);
                 recipe.Add("mould00" + (whiteIndex + 1).ToString(), 1);
@@ -241,7 +234,7 @@ public class P008Scene : PBase
             dishMould.Add(WJUtils.FindGameObjectByNameInAllChildren(GameObject.Find("chocolate"), "0" + i));
             greyChocolate.Add(WJUtils.FindGameObjectByNameInAllChildren(GameObject.Find("chocolate"), "0" + i + "_b"));
             whiteChocolate.Add(WJUtils.FindGameObjectByNameInAllChildren(GameObject.Find("chocolate"), "0" + i + "_w"));
-            season.Add(WJUtils.FindGameObjectByNameInAllChildren(GameObject.Find("seasoning_02"), 0 + i.ToString()));
+            season.Add(WJUtils.FindGameObjectByNameInAllChildren(GameObject.Find("seasoning_02"), "0" + i));
         }
         ChocolateIDMap.Add(1, greyChocolate);
         ChocolateIDMap.Add(2, whiteChocolate);
@@ -287,7 +280,7 @@ public class P008Scene : PBase
         if (!isChocolateReady && item.IsTriggerPointsInCircularRegionByScreenCoord(mDish.gameObject, 100))
         {
             mRecipe.Clear();
-            MouldID = int.Parse(item.name.ToString());
+            MouldID = int.Parse(item.name);
             if (!mRecipe.Values.ContainsKey("mould00"+ MouldID))
             {
                 mRecipe.Add("mould00"+MouldID, 1);
@@ -536,7 +529,7 @@ public class P008Scene : PBase
             item.RemoveEventFocus();
             String cName = "c2";
             String cName2 = "chocolateB003";
-            SeasonID = int.Parse(item.name.ToString());
+            SeasonID = int.Parse(item.name);
             try
             {
                 this.LaunchGuideWaiting();
@@ -574,7 +567,7 @@ public class P008Scene : PBase
         return false;
     }
 
-    protected void AddChocolateToPan(GameObject chocolate, string name, TweenDelegate.TweenCallback oncompleted)
+    protected void AddChocolateToPan(GameObject chocolate, string animationName, TweenDelegate.TweenCallback oncompleted)
     {
         GameObject container = WJUtils.FindGameObjectByName(mPan.gameObject, "container");
         TweenParms param = new TweenParms();
@@ -593,7 +586,7 @@ public class P008Scene : PBase
             }
 			
             mPan.GetComponent<SkeletonAnimation>().Reset();
-            mPan.GetComponent<SkeletonAnimation>().AnimationName = name;
+            mPan.GetComponent<SkeletonAnimation>().AnimationName = animationName;
             mPan.GetComponent<SkeletonAnimation>().timeScale = 1f;
             UISprite chocolateSprite = chocolate.GetComponent<UISprite>();
             chocolateSprite.alpha = 1;
@@ -606,7 +599,7 @@ public class P008Scene : PBase
         HOTween.To(chocolate.transform, 0.6f, param);
     }
 
-    public void AddChocolateToDish(GameObject pan, string name, TweenDelegate.TweenCallback oncompleted)
+    public void AddChocolateToDish(GameObject pan, string animationName, TweenDelegate.TweenCallback oncompleted)
     {
        
         GameObject container = WJUtils.FindGameObjectByName(mDish.gameObject, "container");
@@ -621,7 +614,7 @@ public class P008Scene : PBase
         {
             Common.PlaySoundEffect("P008:006");
             mPan.GetComponent<SkeletonAnimation>().timeScale = 2f;
-            mPan.GetComponent<SkeletonAnimation>().AnimationName = name;
+            mPan.GetComponent<SkeletonAnimation>().AnimationName = animationName;
 			
             param1.OnComplete(oncompleted);
             HOTween.To(pan.transform, 1.5f, param1);
@@ -773,7 +766,7 @@ public class P008Scene : PBase
         param.OnComplete(delegate() 
         {
             Common.PlaySoundEffect("general:put");
-            go.gameObject.transform.FindChild("01_f").GetComponent<UISprite>().depth = 2;
+            go.transform.FindChild("01_f").GetComponent<UISprite>().depth = 2;
         });      
         HOTween.To(go.transform, 0.2f, param);
 

@@ -224,18 +224,18 @@ public class P006Scene : PBase
 
     protected override void OnNotifyShowRecipe(out GameObject content, out float scale, out Recipe recipe)
     {
-        string[] myRecipes = { "cream001", "cream002", "cream003", "cream004", "cream005", "cream006", "none" };
+        string[] myCreams = { "cream001", "cream002", "cream003", "cream004", "cream005", "cream006", "none" };
         string[] mySeasonings = { "seasoning_placed_001", "seasoning_placed_002", "seasoning_placed_003", "seasoning_placed_004", "none", "none", "none" };
         string mySeasoning = mySeasonings[Random.Range(0, mySeasonings.Length)];
-        List<string> myCures;
+        List<string> myChosenCreams;
 
-        myCures = new List<string>();
+        myChosenCreams = new List<string>();
         recipe = new Recipe();
         if (IsNewbieGuiding())
         {
             mySeasoning = "none";
             recipe.Add("cream003", 1);
-            myCures.Add("cream003");
+            myChosenCreams.Add("cream003");
         }
         else
         {
@@ -244,22 +244,22 @@ public class P006Scene : PBase
                 recipe.Add(mySeasoning, 1);
             }
 
-            myCures.Add(myRecipes[Random.Range(0, myRecipes.Length-1)]);
+            myChosenCreams.Add(myCreams[Random.Range(0, myCreams.Length-1)]);
             for (int i = 0; i < 2; i++)
             {
-                string myCure = myRecipes[Random.Range(0, myRecipes.Length)];
-                if (myCure != "none")
+                string myCream = myCreams[Random.Range(0, myCreams.Length)];
+                if (myCream != "none")
                 {
-                    myCures.Add(myCure);
+                    myChosenCreams.Add(myCream);
                 }
             }
-            for (int i = 0; i < myCures.Count; i++)
+            for (int i = 0; i < myChosenCreams.Count; i++)
             {
-                recipe.Add(myCures[i], 1);
+                recipe.Add(myChosenCreams[i], 1);
             }
         }
         
-        content = P006Cone.GenerateTips(mySeasoning, myCures, P006Atlas);
+        content = P006Cone.GenerateTips(mySeasoning, myChosenCreams, P006Atlas);
         scale = 0.5f;
     }
 

@@ -18,22 +18,22 @@ public class P007Barbecue : DragItem
         // 创建新的对象。
         GameObject result = NGUITools.AddChild(parent);
         UISprite sprite = food.gameObject.GetComponent<UISprite>();
-        UISprite tempSprite1 = NGUITools.AddSprite(result, sprite.atlas, sprite.spriteName);
-        tempSprite1.MakePixelPerfect();
-        tempSprite1.depth = sprite.depth;
-        UISprite tempSprite2 = NGUITools.AddSprite(result, sprite.atlas , sprite.spriteName);
-        tempSprite2.MakePixelPerfect();
-        tempSprite2.depth = sprite.depth;
-        tempSprite2.gameObject.transform.localScale = new Vector3(-1, 1, 1);
-        tempSprite2.alpha = 0.01f;
+        UISprite curSprite = NGUITools.AddSprite(result, sprite.atlas, sprite.spriteName);
+        curSprite.MakePixelPerfect();
+        curSprite.depth = sprite.depth;
+        UISprite mirroredSprite = NGUITools.AddSprite(result, sprite.atlas , sprite.spriteName);
+        mirroredSprite.MakePixelPerfect();
+        mirroredSprite.depth = sprite.depth;
+        mirroredSprite.gameObject.transform.localScale = new Vector3(-1, 1, 1);
+        mirroredSprite.alpha = 0.01f;
         result.transform.localScale = food.transform.localScale;
         result.transform.position = food.transform.position;
         result.name = food.gameObject.name;
 
         // 添加对象
         P007Barbecue component = result.AddComponent<P007Barbecue>();
-        component.CurSprite = tempSprite1;
-        component.TempSprite = tempSprite2;
+        component.CurSprite = curSprite;
+        component.TempSprite = mirroredSprite;
         component.IsInverse = false;
         component.IsPutSpices = false;
         component.TouchIncreaseZorder = 10;
