@@ -111,8 +111,7 @@ public class AnimalChirstmasTemplate
 			}
 		}
 		AnimalChirstmasTemplate template;
-		string key = sb.ToString();
-		if( msData.TryGetValue(key,out template) )
+		if( msData.TryGetValue(sb.ToString(),out template) )
 		{
 			return template;
 		}

@@ -64,8 +64,7 @@ public class StoreTemplate
 		List<StoreTemplate> list = new List<StoreTemplate>();
 		foreach (KeyValuePair<string, StoreTemplate> item in msData)
 		{
-			string str = item.Key.ToString() + ":";
-			if (str.StartsWith(keyStr))
+			if ((item.Key + ":").StartsWith(keyStr))
 			{
 				list.Add(item.Value);
 			}

@@ -30,15 +30,15 @@ public class EffectTests : GameTest
     {
         GameObject root = CreateUIRoot();
         CreateMainCamera();
-        GameGuide part = StallKit.Prefab("UI/Common/Prefabs/GameGuide", typeof(GameGuide)).GetComponent<GameGuide>();
-        GameObject mask = (part.MaskWidget = NGUITools.AddChild<UIWidget>(part.gameObject)).gameObject;
-        part.SpriteTop = NGUITools.AddChild<UISprite>(mask);
-        part.SpriteBottom = NGUITools.AddChild<UISprite>(mask);
-        part.SpriteLeft = NGUITools.AddChild<UISprite>(mask);
-        part.SpriteRight = NGUITools.AddChild<UISprite>(mask);
-        part.CenterCollider = NGUITools.AddChild<UISprite>(mask).gameObject.AddComponent<BoxCollider>();
-        part.SpriteHand = NGUITools.AddChild<UISprite>(part.gameObject);
-        part.Waiting = NGUITools.AddChild<UIWidget>(part.gameObject);
+        GameGuide prefab = StallKit.Prefab("UI/Common/Prefabs/GameGuide", typeof(GameGuide)).GetComponent<GameGuide>();
+        GameObject mask = (prefab.MaskWidget = NGUITools.AddChild<UIWidget>(prefab.gameObject)).gameObject;
+        prefab.SpriteTop = NGUITools.AddChild<UISprite>(mask);
+        prefab.SpriteBottom = NGUITools.AddChild<UISprite>(mask);
+        prefab.SpriteLeft = NGUITools.AddChild<UISprite>(mask);
+        prefab.SpriteRight = NGUITools.AddChild<UISprite>(mask);
+        prefab.CenterCollider = NGUITools.AddChild<UISprite>(mask).gameObject.AddComponent<BoxCollider>();
+        prefab.SpriteHand = NGUITools.AddChild<UISprite>(prefab.gameObject);
+        prefab.Waiting = NGUITools.AddChild<UIWidget>(prefab.gameObject);
         GameObject bread = NGUITools.AddChild(root);
         bread.transform.localPosition = new Vector3(-300f, 0f, 0f);
         GameObject mouth = new GameObject("mouth_bd");

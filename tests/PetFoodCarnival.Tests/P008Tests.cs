@@ -130,7 +130,7 @@ public class P008Tests : GameTest
             Assert.NotNull(GameObject.Find("mouldmove/0" + mould.Last()));
             Assert.NotNull(GameObject.Find("seasoning/0" + seasoning.Last()));
         }
-        Assert.Equal(2, orders.Select(o => o.Item1.Values.ContainsKey("chocolate1")).Distinct().Count());
+        Assert.Equal(2, orders.Select(o => o.Recipe.Values.ContainsKey("chocolate1")).Distinct().Count());
     }
 
     [Fact]
